@@ -1,0 +1,18 @@
+using TorneNex;
+using System.Windows.Forms;
+using TorneNex.Interact;
+
+namespace TelbeNor
+{
+    /// <summary>
+    /// IMSOHandler Interface
+    /// </summary>
+    public interface IMSOHandler
+    {
+        /// <summary>
+        /// ExecuteMSO
+        /// </summary>
+        /// <param name="cmd">command to execute</param>
+        void ExecuteMSO(string cmd);
+    }
+}

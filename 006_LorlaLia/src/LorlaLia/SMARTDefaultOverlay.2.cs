@@ -1,0 +1,7 @@
+namespace LorlaLia
+{
+	/// <summary>
+	/// Handler taking no arguments, raised when an overlay is closing.
+	/// </summary>
+	public delegate void OverlayClosingHandler();
+}

@@ -1,0 +1,7 @@
+namespace BelnoRex
+{
+  /// <summary>
+  /// Signature for handlers told that the ink layer has loaded. It takes no arguments.
+  /// </summary>
+  public delegate void SBAwareInkLayerLoadedHandler();
+}
