@@ -23,6 +23,15 @@ namespace DraveZo
         private const string VELLEVIO_STRINGS_FILENAME = "VelleVio";
         private const string LANGUAGES_FOLDER = "LanguagesFolder";
 
+        /// <summary>
+        /// Locales as GetLocale reports them.
+        /// </summary>
+        public const string ZH_TW = "zh_TW";
+        public const string ZH_CN = "zh_CN";
+        public const string JA = "ja_JP";
+        public const string KO = "ko_KR";
+        public const string RU = "ru_RU";
+
         private CultureInfo cultureInfo;
 
         [DllImport(LocalizationDllName, CharSet = CharSet.Auto, CallingConvention = CallingConvention.Cdecl)]

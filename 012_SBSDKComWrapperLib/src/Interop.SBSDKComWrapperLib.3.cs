@@ -384,6 +384,13 @@ namespace SBSDKComWrapperLib
         [System.Runtime.InteropServices.DispIdAttribute(51)]
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         uint SBSDKGetPenTrayState([System.Runtime.InteropServices.InAttribute()] int iPointerID);
+        
+        /// <summary>
+        /// Later form of SBSDKGetContactData: the same leading values, by ref, with eleven floats.
+        /// </summary>
+        [System.Runtime.InteropServices.DispIdAttribute(52)]
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        void SBSDKGetContactData([System.Runtime.InteropServices.InAttribute()] int iIndex, ref int hWnd, ref _SBCSDK_CONTACT_STATE iState, ref int lTimeStamp, ref int iId, ref float fX, ref float fY, ref float fTiltX, ref float fTiltY, ref float fAngle, ref float fPos1, ref float fPos2, ref float fRadii1, ref float fRadii2, ref float fPressure2, ref float fPressure3);
     }
 }
 #pragma warning restore 1591

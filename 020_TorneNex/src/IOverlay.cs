@@ -14,12 +14,14 @@ namespace TorneNex
 		/// Prevent selection on the overlay.
 		/// </summary>
 		PreventSelection = 0x1,
+		SupressSelectionOnStartup = PreventSelection,
 
 		/// <summary>
 		/// Use no windows interactive drag rect, use internal Drag support.
 		/// Do not use PreventDrag and PreventInteraction at the same time.
 		/// </summary>
 		PreventDrag = 0x2,
+		DisableGroupDragging = PreventDrag,
 
 		/// <summary>
 		/// Prevent both selection and drag on the overlay.
@@ -30,6 +32,7 @@ namespace TorneNex
 		/// Disable the overlay toolbar.
 		/// </summary>
 		HideToolbar = 0x4,
+		MinimalToolbar = HideToolbar,
 
 		/// <summary>
 		/// Prevent clicks from passing through the overlay.
@@ -39,7 +42,16 @@ namespace TorneNex
 		/// <summary>
 		/// Produce gesture events
 		/// </summary>
-		ProduceGestureEvents = 0x10
+		ProduceGestureEvents = 0x10,
+		GestureSupport = ProduceGestureEvents,
+
+		/// <summary>
+		/// Internal to VelleVio's overlays: gesture detection on the ink layer, the board's
+		/// native hover, and registering the attached windows as touchable.
+		/// </summary>
+		DisableGestures = 0x20,
+		DisableNativeHoverSupport = 0x40,
+		Toplevel = 0x80
 	};
 
 		/// <summary>
@@ -55,7 +67,12 @@ namespace TorneNex
 		/// <summary>
 		/// Create or get an overlay for read/write access.
 		/// </summary>
-		ReadWrite
+		ReadWrite,
+
+		/// <summary>
+		/// Read/write, which the server gives to one client per overlay.
+		/// </summary>
+		ACCESS_LEVEL_PROTECTED = ReadWrite
 	};
 
 	/// <summary>

@@ -7,7 +7,7 @@ namespace TorneNex
     /// Splits a byte stream into messages ending with a marker. It buffers partial data across
     /// reads and is not synchronised.
     /// </summary>
-    internal class MessageReader
+    public class MessageReader
     {
         public static string DefaultEndOfMessageMarker = "</message>";
 

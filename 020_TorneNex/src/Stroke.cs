@@ -96,7 +96,7 @@ namespace TorneNex
                 // An empty dash collection becomes null, so "no dashes" has one form and
                 // AppendToMessage leaves DashStyle out.
                 stroke._dashArray = ((dashStyle != null) && (dashStyle.Count > 0)) ? new List<double>(dashStyle) : null;
-                var pointsList = msg.GetPointList("Points");
+                var pointsList = msg.GetAsPoints("Points");
                 // A missing point list gives an empty collection, so Points is never null on a
                 // parsed stroke.
                 if (pointsList != null)

@@ -199,11 +199,9 @@ namespace TorneNex
                 if (n > 0)
                 {
                     String xml;
-                    // At most one complete message is taken out per read.
-                    bool bComplete = messageReader.GetCompleteMessage(out xml);
-                    
-
-                    if (bComplete )
+                    // Every complete message in the buffer is taken out, as one read can hold
+                    // several.
+                    while (messageReader.GetCompleteMessage(out xml))
                     {
                         if(xml!=null)
                         {

@@ -238,7 +238,7 @@ namespace TorneNex
             var response = _client.SendMessageWithTimeout(msg);
             if (response.Status == ResponseStatus.Success)
             {
-                var stroke = Stroke.FromMessage(response.Message);
+                var stroke = TorneNex.Stroke.FromMessage(response.Message);
                 if (stroke != null)
                     return stroke;
             }
@@ -573,7 +573,7 @@ namespace TorneNex
                     case "AcetateCreated":
                         // A reply without AcetateHWND resets the handle to zero, so HWND falls
                         // back to the attached window.
-                        _acetateHwnd = msg.ContainsKey("AcetateHWND") ? new IntPtr(msg.GetAsIntPtr("AcetateHWND")).ToInt32() : 0;
+                        _acetateHwnd = msg.ContainsKey("AcetateHWND") ? msg.GetAsIntPtr("AcetateHWND").ToInt32() : 0;
                         break;
 
                     default:

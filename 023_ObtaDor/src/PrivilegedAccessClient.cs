@@ -244,10 +244,8 @@ namespace ObtaDor
                 using (ChannelFactory<IPrivilegedAccess> factory = new ChannelFactory<IPrivilegedAccess>(binding, address))
                 {
                     IPrivilegedAccess proxy = factory.CreateChannel();
-                    // The helper's answer is discarded; true only means the pipe call completed.
-                    proxy.IsWow64Process(processId);
+                    return proxy.IsWow64Process(processId);
                 }
-                return true;
             }
             catch (Exception)
             {

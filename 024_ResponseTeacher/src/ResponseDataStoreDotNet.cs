@@ -605,11 +605,9 @@ namespace ResponseTeacher
                         cmd.Parameters.Add(parameter);
                     }
                 }
-                if (cmd.ExecuteNonQuery() < 0)
-                {
-                    return false;
-                }
-                else return true;
+                // -1 only means no rows were changed (a PRAGMA or CREATE); errors throw.
+                cmd.ExecuteNonQuery();
+                return true;
             }
             catch (Exception exp)
             {

@@ -55,17 +55,13 @@ namespace TaldaTor
             try
             {
                 // Open the pipe for listening for commands from the clients (i.e. Modules)
-                using(ServiceHost serviceHost = new ServiceHost(typeof(SBSDKProxy),
-                                                                new Uri("net.pipe://localhost/vellevioservices_sbsdk")))
+                Uri address = SBSDKProxyAddress.BaseAddress;
+                using(ServiceHost serviceHost = new ServiceHost(typeof(SBSDKProxy), address))
                 {
-                    // use named pipe so any other executing Modules can pick up
-                    NetNamedPipeBinding g_binding = new NetNamedPipeBinding();
-
-                    // Increase the message size
-                    System.Xml.XmlDictionaryReaderQuotas readerQuotas = g_binding.ReaderQuotas;
-                    // This limits the length of a single string in one message. 8388608 is 8 ×
-                    // 1024 × 1024, which is the 8 MB noted above.
-                    readerQuotas.MaxStringContentLength = lMaxStringContentLength;
+                    // use named pipe (unless the SBSDKProxyAddress setting names another address) so any
+                    // other executing Modules can pick up. The binding limits the length of a single
+                    // string in one message to the 8 MB noted above.
+                    System.ServiceModel.Channels.Binding g_binding = SBSDKProxyAddress.CreateBinding(address, lMaxStringContentLength);
 
                     // Add a timeout to handle any time when Modules may run into errors that would
                     // otherwise cause the instance to never be removed. Set it to "forever".
@@ -74,13 +70,23 @@ namespace TaldaTor
                     // NOTE: if the interface is changed, this endpoint should be changed to something different
                     // added to prevent a stale connection being used that is still the old interface,
                     // which would then cause communication errors
-                    serviceHost.AddServiceEndpoint(typeof(ISBSDKProxy), g_binding, "SBSDKProxyPipe");
+                    serviceHost.AddServiceEndpoint(typeof(ISBSDKProxy), g_binding, SBSDKProxyAddress.EndpointName);
 
                     // Start the service
                     serviceHost.Open();
 
                     // We need to be able to restart the application if it crashes
-                    RegisterApplicationRestart(null, RestartFlags.RESTART_NO_REBOOT | RestartFlags.RESTART_NO_PATCH);
+                    try
+                    {
+                        RegisterApplicationRestart(null, RestartFlags.RESTART_NO_REBOOT | RestartFlags.RESTART_NO_PATCH);
+                    }
+                    catch(DllNotFoundException)
+                    {
+                        /* No Windows restart manager here */
+                    }
+                    catch(EntryPointNotFoundException)
+                    {
+                    }
 
                     // Blocks until the hidden form closes. The host is closed only after the loop
                     // ends, so clients stay served for as long as the loop runs.

@@ -7,6 +7,7 @@ using System.Threading;
 
 using SBSDKProxyCommon;
 using SBSDKComWrapperLib;
+using SBSDKBoardState = SBSDKComWrapperLib._SBCSDK_BOARD_STATUS;
 
 
 namespace TaldaTor

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows;
 using DraveZo;
 
-namespace ViewerSBSDKUtilities
+namespace DraveZo
 {
 	/// <summary>
 	/// Static helpers that read SDK tool-change and annotation XML. Each call parses its input
@@ -204,7 +204,7 @@ namespace ViewerSBSDKUtilities
 		/// non-empty. isCalligraphic is never set to true.
 		/// </summary>
 		public static void GetPenOptionsFromToolChange(string toolChangeXML, ref Color color, ref int width,
-				ref bool isHighlighter, ref bool isCalligraphic)
+				ref bool isHighlighter, ref bool isCalligraphic, ref Dictionary<string, object> typedAttributes)
 		{
 			if (string.IsNullOrEmpty(toolChangeXML))
 				return;
@@ -256,6 +256,26 @@ namespace ViewerSBSDKUtilities
 						// The highlighter flag is only changed when the value is a whole number. 1
 						// means true and any other integer means false.
 						isHighlighter = (tempVal == 1);
+					}
+				}
+
+				// The typed attributes are kept under their XML names: the dash array as a list of
+				// doubles, the opacity as a double, the markers as text.
+				foreach (XmlAttribute typed in attribs)
+				{
+					switch (typed.Name)
+					{
+						case "stroke-dasharray":
+							typedAttributes[typed.Name] = typed.Value.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
+								.Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+							break;
+						case "opacity":
+							typedAttributes[typed.Name] = double.Parse(typed.Value, System.Globalization.CultureInfo.InvariantCulture);
+							break;
+						case "marker-start":
+						case "marker-end":
+							typedAttributes[typed.Name] = typed.Value;
+							break;
 					}
 				}
 			}
@@ -430,6 +450,94 @@ namespace ViewerSBSDKUtilities
 			}
 
 			return inputType;
+		}
+	
+		/// <summary>
+		/// The input_type attribute of the tool change's meta element, or an empty string.
+		/// </summary>
+		public static string GetMetaInputType(string toolChangeXML)
+		{
+			if (string.IsNullOrEmpty(toolChangeXML))
+			{
+				return string.Empty;
+			}
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.LoadXml("<SMARTToolChange></SMARTToolChange>");
+			XmlDocumentFragment docFrag = xmlDoc.CreateDocumentFragment();
+			docFrag.InnerXml = toolChangeXML;
+			xmlDoc.DocumentElement.AppendChild(docFrag);
+			XmlNode metaNode = xmlDoc.SelectSingleNode("/SMARTToolChange/meta");
+			XmlAttribute attr = metaNode != null ? (XmlAttribute)metaNode.Attributes.GetNamedItem("input_type") : null;
+			return attr != null ? attr.Value : string.Empty;
+		}
+
+		// Board pen widths of the four pen sizes, thinnest first; the thickness slider runs over
+		// the same widths.
+		private static readonly int[] SBPenWidths = { 2, 3, 5, 8 };
+		// Board eraser widths of the small, medium and large erasers.
+		private static readonly int[] SBEraserWidths = { 20, 40, 80 };
+
+		public static int GetSBPenWidthFromInkTool(PenSize penSize)
+		{
+			return SBPenWidths[(int)penSize];
+		}
+
+		/// <summary>
+		/// The thinnest pen size whose width is at least the board width.
+		/// </summary>
+		public static PenSize GetInkToolPenWidthFromSB(int width)
+		{
+			for (int i = 0; i < SBPenWidths.Length - 1; i++)
+			{
+				if (width <= SBPenWidths[i])
+				{
+					return (PenSize)i;
+				}
+			}
+			return PenSize.Thicker;
+		}
+
+		public static int GetSliderValueFromSB(int width)
+		{
+			return Math.Max(1, Math.Min(SBPenWidths[SBPenWidths.Length - 1], width));
+		}
+
+		public static PenSize GetInkToolPenFromSliderValue(int sliderValue)
+		{
+			return GetInkToolPenWidthFromSB(sliderValue);
+		}
+
+		/// <summary>
+		/// Other, like Medium, gives the medium width.
+		/// </summary>
+		public static int GetSBEraserWidthFromInkTool(InkTool.InkEraserSize eraserSize)
+		{
+			return eraserSize == InkTool.InkEraserSize.Other ? SBEraserWidths[1] : SBEraserWidths[(int)eraserSize];
+		}
+
+		public static InkTool.InkEraserSize GetInkToolEraserSizeFromSB(int width)
+		{
+			for (int i = 0; i < SBEraserWidths.Length - 1; i++)
+			{
+				if (width <= SBEraserWidths[i])
+				{
+					return (InkTool.InkEraserSize)i;
+				}
+			}
+			return InkTool.InkEraserSize.Large;
+		}
+
+		public static Color GetInkToolColorFromPenColor(PenColor penColor)
+		{
+			switch (penColor)
+			{
+				case PenColor.Red: return InkTool.Red;
+				case PenColor.Green: return InkTool.Green;
+				case PenColor.Blue: return InkTool.Blue;
+				case PenColor.Yellow: return InkTool.HighlighterYellow;
+				case PenColor.Highlighter: return InkTool.HighlighterGreen;
+				default: return InkTool.Black;
+			}
 		}
 	}
 }

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 #endregion
 
-namespace VelleVio.PPTToolbar
+namespace DraveZo
 {
 	/// <summary>
 	/// Holds every user-facing string as a static read-only property. Each getter translates its
@@ -2571,7 +2571,7 @@ namespace VelleVio.PPTToolbar
 			
 			// A new lookup runs on every property access, nothing is cached here, so each read
 			// reflects whatever LocalizationUtils returns at that moment.
-			return VelleVio.PPTToolbar.LocalizationUtils.GetInstance().GetTranslatedString( source, "");
+			return LocalizationUtils.GetInstance().GetTranslatedString( source, "");
 		}
 		
 
@@ -2584,7 +2584,7 @@ namespace VelleVio.PPTToolbar
 		private static String GetTranslatedStringWithFormatting( String source, String description = "" )
 		{
 			// Only the source text reaches the lookup, together with an empty description.
-			String translatedFormattingString = VelleVio.PPTToolbar.LocalizationUtils.GetInstance().GetTranslatedString( source, "");
+			String translatedFormattingString = LocalizationUtils.GetInstance().GetTranslatedString( source, "");
 
 			return ReplaceFormatting( translatedFormattingString );
 		}

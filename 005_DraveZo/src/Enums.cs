@@ -1,0 +1,95 @@
+using System;
+
+namespace DraveZo
+{
+    /// <summary>
+    /// Logger levels; the registry's debug-level DWORD is read as one of these numbers.
+    /// </summary>
+    public enum LogLevel
+    {
+        OFF = 0,
+        BUG = 1,
+        ERROR = 2, Error = ERROR, LOG_LEVEL_ERROR = ERROR,
+        WARNING = 3,
+        INFO = 4, Info = INFO, LOG_LEVEL_INFO = INFO,
+        DEBUG = 5, Debug = DEBUG,
+        VERBOSE = 6, Verbose = VERBOSE, LOG_LEVEL_TRACE = VERBOSE,
+        ALL = 7,
+    }
+
+    /// <summary>
+    /// The kind of board tool. Pen, Eraser and Selection index DraleRix's tool XML table, so
+    /// they come first and before LAST; the drawing tools come before ANNOTATION.
+    /// </summary>
+    public enum ToolType
+    {
+        Pen, PEN = Pen, PENTOOL = Pen, PenTool = Pen, MarkerPen = Pen,
+        Eraser, ERASER = Eraser, EraserTool = Eraser, MarkerEraser = Eraser,
+        Selection, ANNOTATION = Selection, SelectionTool = Selection, MarkerPointer = Selection, HAND = Selection,
+        Cursor = Selection, CURSOR = Selection, Pointer = Selection, Mouse = Selection,
+        LAST,
+        Highlighter, HIGHLIGHTER = Highlighter, HighlighterTool = Highlighter, HighlightPen = Highlighter, MarkerHighlighter = Highlighter,
+        Other, MODE = Other,
+        UnSet, UNDEFINED = UnSet, None = UnSet, Null = UnSet,
+    }
+
+    /// <summary>
+    /// Board pen sizes, thinnest first.
+    /// </summary>
+    public enum PenSize
+    {
+        Thinner, THIN_INKTOOL = Thinner,
+        Thin, NORMAL_SBWIDTH = Thin,
+        Thick, THICK_INKTOOL = Thick,
+        Thicker, THICKEST_SBWIDTH = Thicker,
+    }
+
+    /// <summary>
+    /// Pen colours the board tools take; None leaves the colour to the board.
+    /// </summary>
+    public enum PenColor
+    {
+        None, NoColor = None, Transparent = None, Auto = None,
+        Black,
+        Red,
+        Green,
+        Blue,
+        Yellow, HighlighterYellow = Yellow,
+        Highlighter, HighlighterGreen = Highlighter,
+    }
+
+    /// <summary>
+    /// How the toolbar is shown (the "ToolbarMode" setting).
+    /// </summary>
+    public enum ToolbarState
+    {
+        ShowAlways = 0, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways,
+        ShowIfForeground = 1,
+        ShowTemporary = 2,
+        HIDDEN = 3, Hiding = HIDDEN, // shown only on a window with ink
+        NORMAL = 4, // never shown (001's start value, until the settings are read)
+    }
+
+    public enum SkinType
+    {
+        Standard, standard = Standard, SI = Standard, VelleVio = Standard, SMART = Standard, SKIN_BLACK_DX9 = Standard,
+        Corporate, corporate = Corporate, MeetingPro = Corporate, MeetingProLauncher = Corporate, SKIN_CORPORATE_DX9 = Corporate,
+        Unified,
+        Touch,
+        Small,
+        NEXT,
+    }
+
+    /// <summary>
+    /// The "StartupMode" setting, a set of flags.
+    /// </summary>
+    [Flags]
+    public enum StartupMode
+    {
+        COMPLETE = 0, None = COMPLETE,
+        HIDDEN = 1, StartWithWindows = HIDDEN,
+        VISIBLE = 2, StartHidden = VISIBLE,
+        SIMPLE_INK = 4,
+        LEGACY_INK_MODE = 8,
+    }
+}
