@@ -23,14 +23,15 @@ namespace DraveZo
     /// </summary>
     public enum ToolType
     {
-        Pen, PEN = Pen, PENTOOL = Pen, PenTool = Pen, MarkerPen = Pen,
-        Eraser, ERASER = Eraser, EraserTool = Eraser, MarkerEraser = Eraser,
+        Pen, PEN = Pen, ePen = Pen, PENTOOL = Pen, PenTool = Pen, MarkerPen = Pen,
+        Eraser, ERASER = Eraser, eEraser = Eraser, EraserTool = Eraser, MarkerEraser = Eraser,
         Selection, ANNOTATION = Selection, SelectionTool = Selection, MarkerPointer = Selection, HAND = Selection,
         Cursor = Selection, CURSOR = Selection, Pointer = Selection, Mouse = Selection,
         LAST,
         Highlighter, HIGHLIGHTER = Highlighter, HighlighterTool = Highlighter, HighlightPen = Highlighter, MarkerHighlighter = Highlighter,
-        Other, MODE = Other,
-        UnSet, UNDEFINED = UnSet, None = UnSet, Null = UnSet,
+        Other, MODE = Other, UNKNOWN = Other,
+        UnSet, UNDEFINED = UnSet, None = UnSet, Null = UnSet, eInkTools = UnSet,
+        CalligraphicInk, eCalligraphicInk = CalligraphicInk,
     }
 
     /// <summary>
@@ -63,10 +64,10 @@ namespace DraveZo
     /// </summary>
     public enum ToolbarState
     {
-        ShowAlways = 0, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways,
-        ShowIfForeground = 1,
-        ShowTemporary = 2,
-        HIDDEN = 3, Hiding = HIDDEN, // shown only on a window with ink
+        ShowAlways = 0, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways, OVERLAYCLOSING = ShowAlways,
+        ShowIfForeground = 1, FEATUREPANEL = ShowIfForeground,
+        ShowTemporary = 2, FEATURETILE = ShowTemporary, // hidden over a full-screen window until shown for a while
+        HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, // shown only on a window with ink
         NORMAL = 4, // never shown (001's start value, until the settings are read)
     }
 
@@ -78,6 +79,20 @@ namespace DraveZo
         Touch,
         Small,
         NEXT,
+    }
+
+    /// <summary>
+    /// What an overlay does over its application. Modes from NoBoards on are the ones without
+    /// boards (callers compare with &lt; and &gt;=).
+    /// </summary>
+    public enum OverlayMode
+    {
+        Active, VELLEVIOMODE = Active, UserMode = Active, TransparentMode = Active, VelleVioActive = Active, Overlay = Active, DRAW = Active,
+        BackgroundOnlyActive, VELLEVIONOMENUMODE = BackgroundOnlyActive, AwesomeMode = BackgroundOnlyActive, StationaryMode = BackgroundOnlyActive,
+        Disabled, OVERLAYMODE = Disabled, DefaultMode = Disabled, OffMode = Disabled, Off = Disabled,
+        BackgroundOnly, VELLEVIOPENMODE = BackgroundOnly, WritingMode = BackgroundOnly, InactiveMode = BackgroundOnly, Suspended = BackgroundOnly,
+        NoBoards, HIDDEN = NoBoards, NoBoard = NoBoards, InstantMode = NoBoards, RecordingMode = NoBoards, InActiveMouse = NoBoards, AUTO_RESETTER = NoBoards,
+        VideoOverlay, NOMENU = VideoOverlay,
     }
 
     /// <summary>

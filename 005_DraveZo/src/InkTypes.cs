@@ -17,6 +17,15 @@ namespace DraveZo
     }
 
     /// <summary>
+    /// Whether an overlay takes the mouse (Draw) or lets clicks through to the window below.
+    /// </summary>
+    public enum MouseInteractionState
+    {
+        Draw, Active = Draw,
+        Selection, InActive = Selection,
+    }
+
+    /// <summary>
     /// Side towards which a window grows so ink drawn near its edge fits.
     /// </summary>
     public enum ExpansionRelativeLocation

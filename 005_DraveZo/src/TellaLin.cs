@@ -858,7 +858,7 @@ namespace DraveZo
         /// Builds the online help link from the UI language and the VelleVio major_minor version.
         /// The context is appended without URL encoding.
         /// </summary>
-        public static string GetHelpURL(string context)
+        public static string GetHelpURL(string context = null)
         {
             string isoLang = getISOLanguageString();
             string url = "http://onlinehelp.vendor.example/redirect/";

@@ -15,6 +15,7 @@ namespace VellaNia
     using System.Xml.Linq;
     using DraveZo;
     using DraveZo.SBSDK;
+    using DraveZo.Extensions;
     using TorneNex;
     using VellaNia.Eraser;
     using VellaNia.Model;
@@ -1228,11 +1229,10 @@ namespace VellaNia
 
                             // See if this contact has hit any of the strokes.  If it has, start dragging.
                             // Otherwise, start a label
-                            if ((_configOptions & OverlayOptions.DisableGestures) > 0)
+                            if ((_configOptions & OverlayOptions.DisableGestures) == 0)
                             {
-                                // Gesture detection runs only when the DisableGestures flag is
-                                // set, and then only on empty space or when group dragging is
-                                // disabled.
+                                // Gesture detection runs unless DisableGestures is set, and then
+                                // only on empty space or when group dragging is disabled.
                                 if ((hitTestGroup != null && (_configOptions & OverlayOptions.DisableGroupDragging) > 0) || hitTestGroup == null)
                                 {
                                     if (!ContactShouldBeIgnored())

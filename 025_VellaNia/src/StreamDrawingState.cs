@@ -4,7 +4,6 @@ using System.Windows.Media;
 using VellaNia.Model;
 using VellaNia.Tools;
 using DraveZo;
-using DraveZo.Tools;
 
 namespace VellaNia
 {
@@ -268,7 +267,7 @@ namespace VellaNia
             {
                 switch (toolProps.ToolType)
                 {
-                    case ToolType.Ink:
+                    case ToolType.Pen:
                         // A new ink tool is made for each stroke. The highlighter instance is
                         // reused across strokes instead.
                         return new VellaNia.Tools.BaseInkTool();

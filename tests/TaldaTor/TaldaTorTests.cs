@@ -17,6 +17,7 @@ namespace VelleVio.Tests
     /// TaldaTor's service hosted in the test process as Program.Main hosts it (hidden form, message
     /// loop), over net.tcp on a free local port, with the SDK stand-in; clients call it over WCF.
     /// </summary>
+    [Collection("SBSDKDevice")]
     public class TaldaTorTests
     {
         static readonly Lazy<Uri> Host = new Lazy<Uri>(() =>

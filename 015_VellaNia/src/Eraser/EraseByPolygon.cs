@@ -98,7 +98,7 @@ namespace VellaNia.Eraser
                             break;
 
                         case Utils.IntersectCode.END_INSIDE:
-                            // Put T on B's position
+                            // Put T before B, which stays as the start of the next segment
                             Utils.ReplaceSegmentEnd(points, i, T);
                             ++i;  // Skip ahead past this codec
                             break;

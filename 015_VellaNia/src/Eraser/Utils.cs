@@ -102,13 +102,13 @@ namespace VellaNia.Eraser
         }
 
         /// <summary>
-        /// The new end point is unconnected, so nothing is drawn from it to the next point.
+        /// The new end point is unconnected and goes before the old end point, which stays as the
+        /// start of the next segment.
         /// </summary>
         public static void ReplaceSegmentEnd(List<InkPoint> points, int iSegmentEndIndex, Point ptNewEnd)
         {
             InkPoint pt = new InkPoint(ptNewEnd.X, ptNewEnd.Y);
             pt.IsConnectedToNext = false;
-            points.RemoveAt(iSegmentEndIndex);
             points.Insert(iSegmentEndIndex, pt);
         }
 

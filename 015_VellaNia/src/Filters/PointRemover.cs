@@ -81,7 +81,8 @@ namespace VellaNia.Filters
             if (_maxTimeThreshold == 0 || _lastPoint.IsEmpty())
                 return true;
 
-            float timeDelta = dwEventTimestamp - _lastPoint.Timestamp;
+            // Stamps are DateTime ticks; the threshold is in milliseconds.
+            float timeDelta = (float)(dwEventTimestamp - _lastPoint.Timestamp) / System.TimeSpan.TicksPerMillisecond;
 
             // Check this point.  If enough time has not elasped from
             //  the old point, then remove it.

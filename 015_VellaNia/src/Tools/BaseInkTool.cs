@@ -93,7 +93,10 @@ namespace VellaNia.Tools
             {
                 // The last point passes through the filter and is then also added directly, so it
                 // always ends the stroke even if the filter held it back.
-                ret |= AddPoint(pointerId, pt);
+                foreach (Model.InkPoint point in GetPointFilter(pointerId).PointerUp(pt))
+                {
+                    ret |= _inkingObjs[pointerId].AddPoint(point);
+                }
                 ret |= _inkingObjs[pointerId].AddPoint(pt);
                 ret |= _inkingObjs[pointerId].CompleteStroke(pt);
             }
