@@ -57,8 +57,7 @@ namespace PelviLio
         /// <param name="e"></param>
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
-            // Forwards the release to OnMouseDown in the base class, not OnMouseUp.
-            base.OnMouseDown(e);
+            base.OnMouseUp(e);
 
             // Raises Click only when the press started on this label and the release point is
             // still over it.

@@ -123,9 +123,8 @@ namespace PelviLio
 
         internal override bool ApplyChanges()
         {
-            // The startup mode is always saved as simple ink here, whatever was loaded.
-            StartupMode newMode = StartupMode.SIMPLE_INK;
-            DraveZo.Settings.SetSetting(null, "StartupMode", (int)newMode, false);
+            // StartupMode belongs to the StartupConfig page; it is only reported here.
+            StartupMode newMode = _mode;
 
             VelleVioClient sic = SettingsDialog.Client;
             IVelleVioClientEx sicExt = sic.GetVelleVioClientEx();

@@ -34,10 +34,14 @@ namespace PelviLio
             // can already reach Client.
             InitCommsConnection();
             InitializeComponent();
+            navLabelStartupConfig.DisplayPanel = new StartupConfig();
+            navLabelInkandNotes.DisplayPanel = new InkNotesSettings();
+            navLabelPPTConfig.DisplayPanel = new PowerPointSettings();
+            navLabelTroubleShooting.DisplayPanel = new Troubleshooting();
+            navLabelStartupConfig.IsChecked = true;
 
             NavigationLabel.SelectedNavigationLabelChanged += new NavigationLabel.SelectLabelHandler(NavigationLabel_SelectedNavigationLabelChanged);
-            // Shows the page of whichever navigation label starts checked; none is shown until one
-            // is.
+            // Shows the page of whichever navigation label starts checked.
             UpdateMainPanel();
 
             TranslateUI();

@@ -281,7 +281,7 @@ namespace PelviLio
 			// a message.
 			if ((oldMode & StartupMode.StartWithWindows) == StartupMode.StartWithWindows
 				&& (mode & StartupMode.StartWithWindows) != StartupMode.StartWithWindows
-				&& localSettingsClient == null)
+				&& (localSettingsClient == null || !localSettingsClient.Connected))
 			{
 				 TellaLin.StartVelleVio();
 			}
@@ -434,6 +434,8 @@ namespace PelviLio
 
 	public class SystemMetric : ISystemMetric
 	{
+		public const int SM_TABLETPC = 86;
+
 		[DllImport("user32.dll")]
 		private static extern int GetSystemMetrics(int nIndex);
 

@@ -7,6 +7,7 @@ using DraveZo;
 using System.Diagnostics;
 using UTAPI;
 using System.Security;
+using PrinoVia;
 
 namespace PelviLio
 {
