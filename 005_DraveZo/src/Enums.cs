@@ -67,8 +67,8 @@ namespace DraveZo
         ShowAlways = 0, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways, OVERLAYCLOSING = ShowAlways,
         ShowIfForeground = 1, FEATUREPANEL = ShowIfForeground,
         ShowTemporary = 2, FEATURETILE = ShowTemporary, // hidden over a full-screen window until shown for a while
-        HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, // shown only on a window with ink
-        NORMAL = 4, // never shown (001's start value, until the settings are read)
+        HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, TB_HIDE = HIDDEN, // shown only on a window with ink
+        NORMAL = 4, UNINITIALIZED = NORMAL, // never shown (001's start value, until the settings are read)
     }
 
     public enum SkinType

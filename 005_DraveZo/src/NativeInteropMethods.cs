@@ -99,6 +99,12 @@ namespace DraveZo
         [DllImport("user32.dll")]
         public static extern bool IsWindow(IntPtr hWnd);
         [DllImport("user32.dll")]
+        public static extern bool IsWindowEnabled(IntPtr hWnd);
+        [DllImport("user32.dll")]
+        public static extern IntPtr MonitorFromWindow(IntPtr hWnd, uint dwFlags);
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern bool GetMonitorInfo(IntPtr hMonitor, ref TransparentNBMonitorInfo.MONITORINFOEX lpmi);
+        [DllImport("user32.dll")]
         public static extern IntPtr GetForegroundWindow();
         [DllImport("user32.dll")]
         public static extern bool SetForegroundWindow(IntPtr hWnd);
@@ -146,6 +152,8 @@ namespace DraveZo
         public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
         [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr")]
         private static extern IntPtr SetWindowLongPtr64(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+        [DllImport("user32.dll", EntryPoint = "GetWindowLongPtr")]
+        private static extern IntPtr GetWindowLongPtr64(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]
         public static extern bool EnumWindows(EnumWindowsDelegateProc lpEnumFunc, IntPtr lParam);
         [DllImport("user32.dll")]
@@ -177,6 +185,14 @@ namespace DraveZo
                 return SetWindowLongPtr64(hWnd, nIndex, dwNewLong);
             }
             return new IntPtr(SetWindowLong(hWnd, nIndex, dwNewLong.ToInt32()));
+        }
+
+        /// <summary>
+        /// 32-bit Windows has no GetWindowLongPtr export; there GetWindowLong does the same job.
+        /// </summary>
+        public static IntPtr GetWindowLongPtr(IntPtr hWnd, int nIndex)
+        {
+            return IntPtr.Size == 8 ? GetWindowLongPtr64(hWnd, nIndex) : new IntPtr(GetWindowLong(hWnd, nIndex));
         }
 
         /// <summary>

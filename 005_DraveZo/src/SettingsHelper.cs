@@ -139,7 +139,7 @@ namespace DraveZo
     {
         public enum InkEraserSize
         {
-            Small = 0, Medium = 1, Large = 2, Other = 3
+            Small = 0, SMALL = Small, EraserSmall = Small, Medium = 1, MEDIUM = Medium, EraserMedium = Medium, Large = 2, LARGE = Large, EraserLarge = Large, Other = 3
         };
 
         /// <summary>

@@ -123,6 +123,22 @@ namespace RenteMex
     /// Delegate for message sent when menus for the toolbar have been generated.
     /// </summary>
     internal delegate void ToolBarMenuCreatedHandler();
+
+    /// <summary>
+    /// Asks the program to exit (the menu's Exit button).
+    /// </summary>
+    public delegate void AskExitAppHandler();
+
+    /// <summary>
+    /// Asks for the overlay, or the attached window, to be put back in z-order under the toolbar.
+    /// </summary>
+    public delegate void OverlayZOrderUpdateHandler();
+    public delegate void WindowZOrderUpdateHandler();
+
+    /// <summary>
+    /// VelleVio switched on or off (or a no-board mode chosen) from the toolbar.
+    /// </summary>
+    public delegate void VelleVioActivationChangeHandler(DraveZo.OverlayMode newMode, bool bSaveValue = true, bool animate = true, bool applyToAllOverlays = false);
     #endregion
     #region "Public Enums"
     /// <summary>

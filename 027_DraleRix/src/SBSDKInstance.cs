@@ -5,10 +5,13 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using DraveZo;
 using DraveZo.SBSDK;
 using SBSDKComWrapperLib;
+
+[assembly: InternalsVisibleTo("VelleVio.Tests")]
 
 namespace DraleRix
 {
@@ -88,6 +91,60 @@ namespace DraleRix
 		private int sbSDKMessageID;
 
 		#endregion 
+
+		/// <summary>
+		/// Creates the SDK objects, hooks their events to hWndEvents's message loop and starts the
+		/// monitoring timers; bConfigureForInk makes board setup announce the overlay ink.
+		/// </summary>
+		internal SBSDKInstance(int hWndEvents, bool bConfigureForInk)
+		{
+			_hWndEvents = hWndEvents;
+			m_bConfigureForInk = bConfigureForInk;
+			m_lastToolChange = new Dictionary<Int32, String>();
+			m_penIDBoards = new Dictionary<int, bool>();
+			try
+			{
+				sbSDKMessageID = RegisterWindowMessageA("SBSDK_NEW_MESSAGE");
+			}
+			catch (DllNotFoundException)
+			{
+				/* No user32 (not Windows): the SDK raises its events without the message. */
+			}
+			catch (EntryPointNotFoundException)
+			{
+			}
+
+			sbSDK = new SBSDKBaseClass2();
+			sbSDKEx = new SBSDKBaseClassEx();
+			sbSDKEvents = (_ISBSDKBaseClass2_3Events_Event)sbSDK;
+			sbSDKEvents.OnXMLAnnotation += sbSDKEvents_OnXMLAnnotation;
+			sbSDKEvents.OnBoardStatusChange += sbSDKEvents_OnBoardStatusChange;
+			sbSDKEvents.OnXMLToolChange += sbSDKEvents_OnXMLToolChange;
+			sbSDKEvents.OnMultiPointContact += sbSDKEvents_OnMultiPointContact;
+			sbSDKEvents.OnBoardCapabilities += sbSDKEvents_OnBoardCapabilities;
+			sbSDKEvents.OnWindowState += sbSDKEvents_OnWindowState;
+			sbSDKEvents.OnDViTMultiPointerMode += sbSDKEvent_OnDviTMultiPointerMode;
+			mySBSDKAppId = sbSDK.SBSDKGetMyAppId();
+			if (sbSDKMessageID != 0)
+			{
+				HookupWndProc(new IntPtr(hWndEvents));
+			}
+
+			serviceMonitoringTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
+			serviceMonitoringTimer.Tick += serviceMonitoringTimer_Tick;
+			_windowStateTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+			_windowStateTimer.Tick += _windowStateTimer_Tick;
+			_boardStatusChangeTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+			_boardStatusChangeTimer.Tick += _boardStatusChangeTimer_Tick;
+
+			Init();
+			if (sbSDK.SBSDKIsABoardConnected())
+			{
+				m_bConfiguredForInk = setupSBSDKForInk();
+			}
+			m_bLastConnectedState = sbSDK.SBSDKIsConnected();
+			serviceMonitoringTimer.Start();
+		}
 
 		#region Private Methods
 
@@ -678,7 +735,7 @@ namespace DraleRix
 			int dtLeft = 0, dtTop = 0, dtRight = 0, dtBottom= 0;
 			try
 			{
-                this.sbSDKEx.SBSDKGetBoardDisplayRectangle(boardNumber, ref dtLeft, ref dtTop, ref dtRight, ref dtBottom);
+                this.sbSDKEx.SBSDKGetBoardDisplayRectangle(boardNumber, out dtTop, out dtLeft, out dtBottom, out dtRight);
 			}
 			catch (System.Runtime.InteropServices.COMException comException)
 			{

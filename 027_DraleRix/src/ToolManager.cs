@@ -137,15 +137,15 @@ namespace DraleRix
             _sbsdkInstance.ToolChange += new ToolChangeHandler(sbConnector_ToolChanged);
             _boardInfoInstance = boardInfoInstance;
             FakeToolChangeByTouchRecognition = false;
+
+            _inputTypeForColor[Colors.Black] = InputType.IT_PEN;
+            _inputTypeForColor[Colors.Red] = InputType.IT_PEN2;
         }
 
         ~ToolManager()
         {
             //Unsubscribe to event handler to avoid firing the event when it is no longer needed.
             _sbsdkInstance.ToolChange -= new ToolChangeHandler(sbConnector_ToolChanged);
-
-            _inputTypeForColor[Colors.Black] = InputType.IT_PEN;
-            _inputTypeForColor[Colors.Red] = InputType.IT_PEN2;
         }
 
         internal static void Init(SBSDKInstance sbsdkInstance, BoardInfo boardInfoInstance)
@@ -654,9 +654,13 @@ namespace DraleRix
             }
         }
 
+        /// <summary>
+        /// The board's pen-tray state as UpdatePenState last read it through a pointer of that board.
+        /// </summary>
         public bool PenOutOfTray(int boardNum)
         {
-            return _sbsdkInstance.IsPenUp(boardNum);
+            BoardToolState boardState;
+            return m_boardState.TryGetValue(boardNum, out boardState) && boardState.HasPenUp;
         }
 
         public uint GetPenTrayState(int pointerID)

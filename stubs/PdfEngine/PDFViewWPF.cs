@@ -1,5 +1,5 @@
 // Stands in for the PDF engine's (pdftron) WPF viewer control. It renders no page content: it keeps the
-// document, layout mode, zoom and scroll state it is given, lays the pages out (drawn as white sheets),
+// document, layout mode, zoom, scroll, current page and view rotation state it is given, lays the pages out (drawn as white sheets),
 // converts between screen and page points and raises CurrentPageNumberChanged / CurrentZoomChanged
 // whenever the current page, page count or zoom changes. The document itself is PDFDoc (PDFsharp).
 // Kept in its own file: the other classes of this assembly load without WPF (Mono).
@@ -32,7 +32,7 @@ namespace pdftron.PDF
         PageViewMode _viewMode = PageViewMode.e_fit_width;
         WRect[] _pages = new WRect[0];   // each page's area on the canvas (Empty: not shown)
         double _zoom = 1, _h, _v;
-        int _page;
+        int _page, _rotation;   // _rotation: the view's quarter turns clockwise
         int _raisedPage, _raisedCount;
         double _raisedZoom = 1;
 
@@ -115,14 +115,14 @@ namespace pdftron.PDF
         public void UpdatePageLayout()
         {
             int count = _doc == null ? 0 : _doc.GetPageCount();
-            int perRow = _presentation == PagePresentationMode.e_facing_continuous ? 2 : 1;
+            int perRow = PerRow;
             var sizes = new Size[count];
             double rowWidth = 0, rowHeight = 0;
             for (int i = 0; i < count; i++)
             {
                 Page page = _doc.GetPage(i + 1);
                 Rect box = page.GetCropBox();
-                sizes[i] = page.Rotation % 180 == 0 ? new Size(box.Width(), box.Height()) : new Size(box.Height(), box.Width());
+                sizes[i] = (page.Rotation / 90 + _rotation) % 2 == 0 ? new Size(box.Width(), box.Height()) : new Size(box.Height(), box.Width());
                 if (i % perRow == 0)
                     rowWidth = Math.Max(rowWidth, sizes[i].Width + (i + 1 < count && perRow == 2 ? sizes[i + 1].Width + Gap : 0));
                 rowHeight = Math.Max(rowHeight, sizes[i].Height);
@@ -192,6 +192,42 @@ namespace pdftron.PDF
             }
         }
 
+        public int GetCurrentPage() { return _page; }
+
+        /// <summary>Shows the page: alone in single page mode, else scrolled to the top of the view.</summary>
+        public bool SetCurrentPage(int page_num)
+        {
+            if (page_num < 1 || page_num > _pages.Length)
+                return false;
+            if (_presentation == PagePresentationMode.e_single_page)
+            {
+                _page = page_num;
+                _v = 0;
+                UpdatePageLayout();
+            }
+            else
+            {
+                _v = _pages[page_num - 1].Y - Gap;
+                Scroll();
+            }
+            return true;
+        }
+
+        /// <summary>The next or previous page, or row of two when facing.</summary>
+        public bool GotoNextPage() { return SetCurrentPage(_page + PerRow); }
+        public bool GotoPreviousPage() { return SetCurrentPage(Math.Max(1, _page - PerRow)); }
+
+        int PerRow { get { return _presentation == PagePresentationMode.e_facing_continuous ? 2 : 1; } }
+
+        public void RotateClockwise() { Rotate(1); }
+        public void RotateCounterClockwise() { Rotate(3); }
+
+        void Rotate(int quarters)
+        {
+            _rotation = (_rotation + quarters) % 4;
+            UpdatePageLayout();
+        }
+
         /// <summary>The page under the screen point, or -1.</summary>
         public int GetPageNumberFromScreenPt(double x, double y)
         {
@@ -223,8 +259,20 @@ namespace pdftron.PDF
 
         Matrix DefaultMatrix(int page_num)
         {
-            Matrix2D m = _doc.GetPage(page_num).GetDefaultMatrix();
-            return new Matrix(m.m_a, m.m_b, m.m_c, m.m_d, m.m_h, m.m_v);
+            Page page = _doc.GetPage(page_num);
+            Matrix2D m = page.GetDefaultMatrix();
+            var matrix = new Matrix(m.m_a, m.m_b, m.m_c, m.m_d, m.m_h, m.m_v);
+            // Each quarter turn of the view maps (x, y) in the turned box of width w to (y, w - x).
+            Rect box = page.GetCropBox();
+            double w = page.Rotation % 180 == 0 ? box.Width() : box.Height(), h = box.Width() + box.Height() - w;
+            for (int i = 0; i < _rotation; i++)
+            {
+                matrix.Append(new Matrix(0, -1, 1, 0, 0, w));
+                double t = w;
+                w = h;
+                h = t;
+            }
+            return matrix;
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
-using BraneTiaSDConnector;
 
 namespace RenteMex.View.ToolbarMain
 {    

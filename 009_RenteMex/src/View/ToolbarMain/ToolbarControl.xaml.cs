@@ -1,6 +1,6 @@
 using DraveZo;
 using DraveZo.SBSDK;
-using DraveZo.Skinning;
+using InputType = DraveZo.SBSDK.InputType;
 using VelleVioOverlayBase;
 using DraleRix;
 using ObtaDor;
@@ -21,10 +21,6 @@ namespace RenteMex.View.ToolbarMain
 {
 	public partial class ToolbarControl : UserControl
 	{
-		public delegate void ToolBarPosChangedHandler(bool m_bIsMaximized);
-
-		public delegate void ToolbarClickedHandler(bool bMenuButtonOnly);
-
 		public static readonly DependencyProperty DragBtnProperty = DependencyProperty.Register("NeedDragBtn", typeof(bool), typeof(ToolbarControl), new PropertyMetadata(true));
 
 		public static readonly DependencyProperty AttachedBoardHasPenUpProperty = DependencyProperty.Register("AttachedBoardHasPenUp", typeof(bool), typeof(ToolbarControl), new PropertyMetadata(false));
@@ -441,9 +437,9 @@ namespace RenteMex.View.ToolbarMain
 
 		public ToolbarControl()
 		{
-			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "DraveZo", throwOnError: false);
+			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "DraveZo", shouldSkin: false);
 			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "Toolbar");
-			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "VelleVio", throwOnError: false);
+			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "VelleVio", shouldSkin: false);
 			lastMouseTool.SetSelectionTool();
 			InitializeComponent();
 			// Only an int value of 1 turns mini mode on. A missing or non-int value leaves the
@@ -601,7 +597,7 @@ namespace RenteMex.View.ToolbarMain
 		{
 			// Eraser contacts on the toolbar never open the menu.
 			int pointerId = 0;
-			InputType lastContactType = SBSDKContactTypeHelper.GetInstance(null).GetLastContactType(ref pointerId);
+			InputType lastContactType = SBSDKContactTypeHelper.GetInstance(null).GetLastContactType(out pointerId);
 			if (lastContactType == InputType.Eraser)
 			{
 				return;
@@ -624,7 +620,7 @@ namespace RenteMex.View.ToolbarMain
 			}
 			if (ToolBarClicked != null)
 			{
-				ToolBarClicked(bMenuButtonOnly: true);
+				ToolBarClicked(bIsDown: true);
 			}
 			ShowContextMenu(!_tbMenu.IsVisible, bFakeClick: false, tool);
 		}
@@ -758,7 +754,7 @@ namespace RenteMex.View.ToolbarMain
 			{
 			case ToolType.Selection:
 				int pointerId = 0;
-				SBSDKContactTypeHelper.GetInstance(null).GetLastMouseEventInfo(ref pointerId);
+				SBSDKContactTypeHelper.GetInstance(null).GetLastMouseEventInfo(out pointerId);
 				// In a corporate install, a finger Selection with that pointer's pen out of the
 				// tray is applied to the Pen input as a lifted brown-mode selection. That updates
 				// the flyout but leaves the menu buttons unchanged.

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using DraveZo;
 using System.Windows.Controls;
-using RenteMex.Utility;
 
 namespace RenteMex.View.ToolbarMain
 {
@@ -14,8 +13,8 @@ namespace RenteMex.View.ToolbarMain
         /// <summary>
         /// The checkbox converter treats ToolbarWarning the same as ToolbarActive.
         /// </summary>
-        ToolbarActive,
-        ToolbarDisabled,
-        ToolbarWarning
+        ToolbarActive, Button = ToolbarActive, OPENED = ToolbarActive, // VelleVio on
+        ToolbarDisabled, FlyoutShown = ToolbarDisabled, COLLAPSED = ToolbarDisabled, // VelleVio off
+        ToolbarWarning, FlyoutHidden = ToolbarWarning, SQUEEZED = ToolbarWarning // no boards
     }
 }

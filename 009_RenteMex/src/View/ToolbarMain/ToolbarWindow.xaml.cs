@@ -628,7 +628,7 @@ namespace RenteMex.View.ToolbarMain
             HandleRef toolbarHandle = new HandleRef(this, m_hWndToolbar);
             // Marks the toolbar window with a user-data value of 1, set through SetWindowLongPtr
             // with GWLP_USERDATA.
-            NativeInteropMethods.SetWindowLongPtr(toolbarHandle, GWLP_USERDATA, new IntPtr(1));
+            NativeInteropMethods.SetWindowLongPtr(toolbarHandle.Handle, GWLP_USERDATA, new IntPtr(1));
         }
 
         public void ToolChanged(int boardNum, int pointerId, InkTool tool, params DraveZo.SBSDK.InputType[] inputTypes)

@@ -14,24 +14,6 @@ namespace RenteMex.View.ToolbarMenu
     using System.Runtime.InteropServices;
     using System.ComponentModel;
 
-    // Event handler for the <see cref="ToolBarCursorBtnClickedHandler"/> event.
-    public delegate void ToolBarCursorBtnClickedHandler();
-
-    // Event handler for the <see cref="ToolBarCalligraphicClickedHandler"/> event.
-    public delegate void ToolBarCalligraphicClickedHandler(InkTool penTool);
-
-    // Event handler for the <see cref="ToolBarPenBtnClickedHandler"/> event.
-    public delegate void ToolBarPenBtnClickedHandler(string buttonName, InkTool penTool);
-
-    // Event handler for the <see cref="ToolBarEraserClickedHandler"/> event.
-    public delegate void ToolBarEraserClickedHandler(string buttonName);
-
-    // Event handler for the <see cref="ToolBarHighlighterClickedHandler"/> event.
-    public delegate void ToolBarHighlighterClickedHandler(string buttonName);
-
-    // Event handler for the <see cref="ToolBarMenuItemClickedHandler"/> event.
-    public delegate void ToolBarMenuItemClickedHandler(string buttonName);
-
     /// <summary>
     /// Interaction logic for ToolbarMenu.xaml
     /// </summary>
@@ -352,10 +334,10 @@ namespace RenteMex.View.ToolbarMenu
         /// Set the check state of the buttons
         /// </summary>
         /// <param name="tool">tool who's buttone we want to set</param>
-        /// <param name="bCheck">true to set as checked, false if unchecked</param>
-        internal void SetButtonIsChecked(InkTool tool, bool bCheck)
+        /// <param name="isChecked">true to set as checked, false if unchecked</param>
+        internal void SetButtonIsChecked(InkTool tool, bool isChecked)
         {
-            defaultToolsPanel.SetButtonIsChecked(tool, bCheck);
+            defaultToolsPanel.SetButtonIsChecked(tool, isChecked);
         }
 
         /// <summary>
@@ -615,7 +597,7 @@ namespace RenteMex.View.ToolbarMenu
 
             // Writes 1 to window long index -21 through the pointer-sized call, so it is stored
             // correctly in both 32-bit and 64-bit processes.
-            NativeInteropMethods.SetWindowLongPtr(hwndref, -21, new IntPtr(1));
+            NativeInteropMethods.SetWindowLongPtr(hwndref.Handle, -21, new IntPtr(1));
             // ORs 0x80 into the extended style at index -20 and keeps every style bit that is
             // already set.
             NativeInteropMethods.SetWindowLong(hwnd, -20, NativeInteropMethods.GetWindowLong(hwnd, -20) | 0x80);
@@ -891,7 +873,7 @@ namespace RenteMex.View.ToolbarMenu
             {
                 // The stylus contact is forwarded to the HID helper only when HID-only mode is
                 // set.
-                SBSDK.HIDHelper.SetLastContactEventFromStylusDown(parms);
+                DraveZo.SBSDK.HIDHelper.SetLastContactEventFromStylusDown(parms);
             }
         }
 
