@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
+using DraveZo;
 
 namespace FenvoRo
 {

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using DraveZo;
 using DraveZo.SBSDK;
+using InputType = DraveZo.SBSDK.InputType;
 using ViewerSBSDKUtilities;
 using System.Collections.Generic;
 
@@ -31,7 +32,7 @@ namespace FenvoRo
         public static readonly DependencyProperty OrientationProperty =
             DependencyProperty.Register("Orientation", typeof(Orientation), typeof(SMARTDocumentViewToolbar));
 
-        private Dictionary<SBSDK.InputType, InkTool> m_InputTypeToolMapping = new Dictionary<SBSDK.InputType, InkTool>();
+        private Dictionary<InputType, InkTool> m_InputTypeToolMapping = new Dictionary<InputType, InkTool>();
 
         // --- Sets whether a board is attached to the system (hides the pen menu if it is attached.)
         public bool HasBoardAttached
@@ -94,7 +95,7 @@ namespace FenvoRo
         private long m_hookTriggerTime;
         private bool m_bIsStylus;
 
-        private SBSDK.InputType m_currentInputType = InputType.Unknown;
+        private InputType m_currentInputType = InputType.Unknown;
 
         public SMARTDocumentViewToolbar()
         {
@@ -143,8 +144,6 @@ namespace FenvoRo
             m_toolMenuWindow.Left = -10000;
             m_toolMenuWindow.Show();
             m_toolMenuWindow.Hide();
-            // Init runs on every Loaded event, and each run creates a new window and adds this
-            // handler again.
             m_toolMenuWindow.OffBoardToolChanged += new OffBoardToolChangeHandler(m_toolMenuWindow_OffBoardToolChanged);
             m_toolMenuHandle = new WindowInteropHelper(m_toolMenuWindow).Handle;
 
@@ -610,7 +609,9 @@ namespace FenvoRo
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Init();
+            // Loaded comes again each time the toolbar is put back into a window: Init runs once.
+            if (m_toolMenuWindow == null)
+                Init();
         }
 
         private void Help_Button_Click(object sender, RoutedEventArgs e)

@@ -18,6 +18,7 @@ using pdftron.SDF;
 using VellaNia;
 using DraveZo;
 using DraveZo.SBSDK;
+using InputType = DraveZo.SBSDK.InputType;
 using ViewerSBSDKUtilities;
 using Point = System.Windows.Point;
 

@@ -5,8 +5,10 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Windows.Interop;
+using DraveZo;
 using FenvoRo;
 using VelleVio_Document_Viewer.Properties;
+using Settings = VelleVio_Document_Viewer.Properties.Settings;
 using ViewerSBSDKUtilities;
 
 namespace VelleVio_Document_Viewer

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 
-using FenvoRo;
+using DraveZo;
 
 namespace VelleVio_Document_Viewer
 {
