@@ -1,6 +1,5 @@
 using Microsoft.Office.Interop.Word;
 using SBSDKUtilities;
-using VelleVio_Word_All.ConstantsAndDataTypes;
 using DraveZo;
 using System;
 using System.Collections.Generic;

@@ -23,12 +23,12 @@ namespace DraveZo
     /// </summary>
     public enum ToolType
     {
-        Pen, PEN = Pen, ePen = Pen, PENTOOL = Pen, PenTool = Pen, MarkerPen = Pen,
-        Eraser, ERASER = Eraser, eEraser = Eraser, EraserTool = Eraser, MarkerEraser = Eraser,
-        Selection, ANNOTATION = Selection, SelectionTool = Selection, MarkerPointer = Selection, HAND = Selection,
+        Pen, PEN = Pen, ePen = Pen, PENTOOL = Pen, PenTool = Pen, MarkerPen = Pen, ACLI_TOOL_INK = Pen,
+        Eraser, ERASER = Eraser, eEraser = Eraser, EraserTool = Eraser, MarkerEraser = Eraser, ACLI_TOOL_ERASER = Eraser,
+        Selection, ANNOTATION = Selection, SelectionTool = Selection, MarkerPointer = Selection, HAND = Selection, eAction = Selection,
         Cursor = Selection, CURSOR = Selection, Pointer = Selection, Mouse = Selection,
         LAST,
-        Highlighter, HIGHLIGHTER = Highlighter, HighlighterTool = Highlighter, HighlightPen = Highlighter, MarkerHighlighter = Highlighter,
+        Highlighter, HIGHLIGHTER = Highlighter, HighlighterTool = Highlighter, HighlightPen = Highlighter, MarkerHighlighter = Highlighter, ACLI_TOOL_HIGHLIGHTER = Highlighter, eHighlighter = Highlighter,
         Other, MODE = Other, UNKNOWN = Other,
         UnSet, UNDEFINED = UnSet, None = UnSet, Null = UnSet, eInkTools = UnSet,
         CalligraphicInk, eCalligraphicInk = CalligraphicInk,
@@ -64,11 +64,12 @@ namespace DraveZo
     /// </summary>
     public enum ToolbarState
     {
-        ShowAlways = 0, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways, OVERLAYCLOSING = ShowAlways,
-        ShowIfForeground = 1, FEATUREPANEL = ShowIfForeground,
-        ShowTemporary = 2, FEATURETILE = ShowTemporary, // hidden over a full-screen window until shown for a while
-        HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, TB_HIDE = HIDDEN, // shown only on a window with ink
-        NORMAL = 4, UNINITIALIZED = NORMAL, // never shown (001's start value, until the settings are read)
+        ShowAlways = 0, Auto = ShowAlways, Attached = ShowAlways, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways, OVERLAYCLOSING = ShowAlways,
+        ShowIfForeground = 1, FEATUREPANEL = ShowIfForeground, TrackingOnly = ShowIfForeground,
+        ShowTemporary = 2, FEATURETILE = ShowTemporary, FullScreen = ShowTemporary, // hidden over a full-screen window until shown for a while
+        HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, TB_HIDE = HIDDEN, TrackingAndAttached = HIDDEN, // shown only on a window with ink
+        NORMAL = 4, UNINITIALIZED = NORMAL, Minimal = NORMAL, // never shown (001's start value, until the settings are read)
+        PRESENTATION_STATE = 5, // a slide show runs in the window, with its own toolbar (018)
     }
 
     public enum SkinType

@@ -9,7 +9,7 @@ namespace DraveZo
     /// Static helpers for locating windows, reading their class, title and executable path, and
     /// converting rectangles into physical pixels.
     /// </summary>
-    public class NativeInteropHelpers
+    public static class NativeInteropHelpers
     {
         #region Window class names
         public const string IEClassName = "IEFrame";
@@ -97,7 +97,7 @@ namespace DraveZo
         /// GetWindowRect already reports screen coordinates, so no ClientToScreen step is needed
         /// here.
         /// </summary>
-        public static System.Windows.Rect GetWindowRectEx(IntPtr hwnd, INativeInterop interop = null)
+        public static System.Windows.Rect GetWindowRectEx(this IntPtr hwnd, INativeInterop interop = null)
         {
             INativeInterop nif = NativeInterop.GetInstance(interop);
             RECT windowRect;

@@ -12,7 +12,7 @@ namespace DraveZo
 	/// Static helpers that read SDK tool-change and annotation XML. Each call parses its input
 	/// again, and a malformed fragment makes the XML parser throw to the caller.
 	/// </summary>
-	public class ToolManagerHelper
+	public static class ToolManagerHelper
 	{
 		/// <summary>
 		/// This method parses the tool change XML and reports the meta source
@@ -515,7 +515,7 @@ namespace DraveZo
 			return eraserSize == InkTool.InkEraserSize.Other ? SBEraserWidths[1] : SBEraserWidths[(int)eraserSize];
 		}
 
-		public static InkTool.InkEraserSize GetInkToolEraserSizeFromSB(int width)
+		public static InkTool.InkEraserSize GetInkToolEraserSizeFromSB(this int width)
 		{
 			for (int i = 0; i < SBEraserWidths.Length - 1; i++)
 			{
@@ -527,7 +527,7 @@ namespace DraveZo
 			return InkTool.InkEraserSize.Large;
 		}
 
-		public static Color GetInkToolColorFromPenColor(PenColor penColor)
+		public static Color GetInkToolColorFromPenColor(this PenColor penColor)
 		{
 			switch (penColor)
 			{

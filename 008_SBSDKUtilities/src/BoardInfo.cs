@@ -30,8 +30,7 @@ namespace SBSDKUtilities
         {
             if (IntPtr.Size < 8)
             {
-                Type sdkType = Type.GetTypeFromCLSID(new Guid("F8827A48-FAD3-42DF-8C5D-1536D212728D"));
-                sbSDKEx = (SBSDKBaseClassEx)Activator.CreateInstance(sdkType);
+                sbSDKEx = new SBSDKBaseClassEx();
             }
             else
             {
@@ -73,6 +72,13 @@ namespace SBSDKUtilities
                 // Overwrites the proxy with the argument, so in 32-bit it ends up null unless one
                 // was passed.
                 _instance._proxyClient = proxy;
+            }
+            else if (proxy != null)
+            {
+                // No board status change reaches this process, so each caller's (live) proxy reads
+                // the boards again.
+                _instance._proxyClient = proxy;
+                _instance.helper_BoardStatusChanged();
             }
             return _instance;
         }

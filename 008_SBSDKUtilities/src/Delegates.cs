@@ -16,7 +16,12 @@ namespace SBSDKUtilities
     /// </summary>
     public enum ContactType { SBCSDK_CONTACT_DOWN = 1, SBCSDK_CONTACT_MOVE, SBCSDK_CONTACT_UP, FAKE_CLICK };
 
-    public enum InputType { Undefined, Finger, Pen, Eraser, Mouse }
+    public enum InputType
+    {
+        Undefined, Finger, Pen, Eraser, Mouse,
+        TouchInput = Finger, SBSDK_InputType_PenWithTouch = Finger,
+        Stylus = Pen, SBSDK_InputType_Stylus = Pen, ErasingStylus = Eraser, SBSDK_InputType_Mouse = Mouse
+    }
 
     public delegate void ProcessContactHandler(Int32 hWnd, ContactType iState, Int32 lTimeStamp, Int32 iId,
                                                Single fX,

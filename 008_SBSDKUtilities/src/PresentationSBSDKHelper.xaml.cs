@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 using SBSDKProxyCommon;
 using System.Windows.Threading;
 using DraveZo;
+using SBSDKUtilities.Model;
+using RECT = DraveZo.RECT;
 
 namespace SBSDKUtilities 
 {
@@ -180,6 +182,32 @@ namespace SBSDKUtilities
 		}
 
 		/// <summary>
+		/// Connects to TaldaTor and takes its contacts, tool changes and annotations; the windows
+		/// are attached by RegisterWindow. The timer checks every 30 s that the proxy still sends (it
+		/// sends a keep-alive every 10 s when idle).
+		/// </summary>
+		private void InitializeSBSDKProxyClient()
+		{
+			try
+			{
+				proxyClient = new SBSDKProxyClient();
+				proxyClient.OnMultiPointContact += proxy_OnMultiPointContact;
+				proxyClient.OnXMLToolChanged += SbsdkEvents_OnXMLToolChange;
+				proxyClient.OnXMLAnnotation += SbsdkEvents_OnXMLAnnotation;
+				if (proxyTimer == null)
+				{
+					proxyTimer = new DispatcherTimer(TimeSpan.FromSeconds(30), DispatcherPriority.Background, proxyTimer_Tick, Dispatcher);
+				}
+				proxyTimer.Start();
+				_bConnected = true;
+			}
+			catch (Exception ex)
+			{
+				Logger.LogException("PresentationSBSDKHelper:InitializeSBSDKProxyClient", ex);
+			}
+		}
+
+		/// <summary>
 		/// This is the handler for the "forwardingmode" style SBSDK events. For "generic xaml apps" in VelleVio, these events
 		/// are directed at us and forwarded back to client programs. 
 		/// </summary>
@@ -208,9 +236,8 @@ namespace SBSDKUtilities
 
 			if (Contact != null)
 			{
-				// The raw fX and fY are passed on and the screen point pt is not used; every size,
-				// velocity and angle field goes out as zero.
-				Contact(hWnd, iState, lTimeStamp, iId, fX, fY, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f);
+				// The screen point is passed on; every size, velocity and angle field goes out as zero.
+				Contact(hWnd, iState, lTimeStamp, iId, pt.X, pt.Y, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f);
 			}
 		}
 

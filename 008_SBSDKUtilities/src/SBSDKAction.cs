@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Drawing;
-using SBSDKUtilities.Model;
+using VellaNia.Model;
 using DraveZo;
 
 namespace SBSDKUtilities

@@ -58,7 +58,7 @@ namespace SBSDKUtilities
             _lastMouseEventGeneratedTimestamp = Environment.TickCount;
         }
 
-        public InputType GetLastContactType(out int pointerId)
+        public InputType GetLastContactType(ref int pointerId)
         {
             LastMouseEventInfo info = new LastMouseEventInfo();
             MemoryMappedViewAccessor accessor;

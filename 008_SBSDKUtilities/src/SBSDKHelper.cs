@@ -19,19 +19,6 @@ using Microsoft.Win32;
 
 namespace SBSDKUtilities
 {
-    /// <summary>
-    /// Raw contact fields from the board; the callback and the proxy client fill every field after
-    /// fY with zero, so handlers can rely only on state, time stamp, id and position.
-    /// </summary>
-    public delegate void ProcessContactHandler(int hWnd, ContactType iState, int lTimeStamp, int iId, float fX, float fY, float fVelocityX, float fVelocityY, float fWidth, float fHeight, float fPCAAngle, float fIntensity, float fPCAWidth, float fPCAHeight);
-
-    /// <summary>
-    /// Raised for each tool change; color is black unless the tool is a pen or highlighter whose
-    /// XML carries a stroke color. isHighlighter is always false here, the tool type carries that
-    /// instead.
-    /// </summary>
-    public delegate void PointerTypeChangeHandler(int iBoardNumber, int pointerID, SBSDKHelper.ToolType toolType, Color color, bool isHighlighter);
-
     public partial class SBSDKHelper : Window
     {
         private const int VER_NT_WORKSTATION = 0x00000001;
@@ -63,10 +50,10 @@ namespace SBSDKUtilities
         /// </summary>
         public enum ToolType
         {
-            Selection = 0,
-            Pen = 1,
-            Eraser = 2,
-            Highlighter = 3
+            Selection = 0, Cursor = Selection, SBSDK_TT_None = Selection, eNoPen = Selection,
+            Pen = 1, SBSDK_TT_Pen = Pen, ePen = Pen,
+            Eraser = 2, SBSDK_TT_Eraser = Eraser, eEraserPen = Eraser,
+            Highlighter = 3, SBSDK_TT_Highlighter = Highlighter, eDashedPen = Highlighter
         };
         public event PointerTypeChangeHandler PointerTypeChanged;
 
@@ -112,6 +99,25 @@ namespace SBSDKUtilities
         {
             InitializeSBSDKProxyClient();
             return (proxyClient != null);
+        }
+
+        /// <summary>
+        /// Connects to TaldaTor for the tool changes, with this window as the one attached, which
+        /// gives the instance SetSBSDKTool sets the tool on.
+        /// </summary>
+        private void InitializeSBSDKProxyClient()
+        {
+            try
+            {
+                proxyClient = new SBSDKProxyClient();
+                proxyClient.OnXMLToolChanged += SbsdkEvents_OnXMLToolChange;
+                proxyClient.AttachHWND(new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle());
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException("SBSDKHelper:InitializeSBSDKProxyClient", ex);
+                proxyClient = null;
+            }
         }
 
 

@@ -37,7 +37,8 @@ namespace SBSDKUtilities
         public void ContactData(int hWnd, short iState, int lTimeStamp, int iId, float fX, float fY)
         {
             bReceivedMsg = true;
-            if (OnMultiPointContact != null)
+            // A hover (state 4) is no contact: as a ContactType it would read as FAKE_CLICK.
+            if (OnMultiPointContact != null && iState != (short)_SBCSDK_CONTACT_STATE.SBCSDK_CONTACT_HOVER)
             {
                 OnMultiPointContact(hWnd, (ContactType)iState, lTimeStamp, iId, fX, fY, 0, 0, 0, 0, 0, 0, 0, 0);
             }

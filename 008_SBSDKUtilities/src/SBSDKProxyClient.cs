@@ -14,6 +14,7 @@ namespace SBSDKUtilities
 {
     using SBSDKProxyCommon;
     using DraveZo;
+    using RECT = SBSDKProxyCommon.RECT;
 
     /// <summary>
     /// Client side of the duplex WCF link to the driver proxy process; callback events are
@@ -63,6 +64,41 @@ namespace SBSDKUtilities
 
         private SBSDKProxyCommon.SBSDKSetupOptions _opts;
 
+        /// <summary>
+        /// Opens the duplex channel to TaldaTor at its address (SBSDKProxyAddress), starting
+        /// TaldaTor first when none runs in this session. Strings up to 8 MB, as the server takes.
+        /// </summary>
+        public SBSDKProxyClient()
+        {
+            StartInstance();
+            WCFContentSize = 8388608;
+            m_callback = new SBSDKProxyCallback();
+            m_callback.PointerTypeChanged += m_callback_PointerTypeChanged;
+            m_callback.OnXMLAnnotation += SendOnXmlAnnotation;
+            m_callback.OnMultiPointContact += m_client_OnMultiPointContact;
+            Uri address = SBSDKProxyAddress.BaseAddress;
+            m_pipeFactory = new DuplexChannelFactory<ISBSDKProxy>(new InstanceContext(m_callback),
+                SBSDKProxyAddress.CreateBinding(address, WCFContentSize), SBSDKProxyAddress.Endpoint(address));
+            m_proxy = m_pipeFactory.CreateChannel();
+        }
+
+        /// <summary>
+        /// Ends the last instance attached and closes the channel; a dead channel is aborted.
+        /// </summary>
+        public void Disconnect()
+        {
+            try
+            {
+                m_proxy.Disconnect(instanceId);
+                m_pipeFactory.Close();
+            }
+            catch (Exception ex)
+            {
+                m_pipeFactory.Abort();
+                Logger.LogException("SBSDKProxy:Disconnect", ex);
+            }
+        }
+
         public void AttachHWND(IntPtr Handle, SBSDKProxyCommon.SBSDKWindowOptions windowOpts = default(SBSDKProxyCommon.SBSDKWindowOptions))
         {
             try
@@ -80,8 +116,6 @@ namespace SBSDKUtilities
                 Logger.LogException("SBSDKProxy:AttachHWND", ex);
             }
         }
-
-        private System.Windows.Window _window;
 
         /// <summary>
         /// Starts the proxy process from the 32-bit registry view's install path only when none

@@ -10,11 +10,13 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using SBSDKComWrapperLib;
 using SBSDKProxyCommon;
-using SBSDKUtilities.Filters;
-using SBSDKUtilities.Model;
+using Stroke = SBSDKUtilities.Model.Stroke;
+using VellaNia.Filters;
+using VellaNia.Model;
 using DraveZo;
 using TorneNex;
 using Timer = System.Windows.Forms.Timer;
+using RECT = DraveZo.RECT;
 
 namespace SBSDKUtilities
 {
@@ -159,7 +161,7 @@ namespace SBSDKUtilities
 
                 // The rectangle in screen coordinates decides which boards the window sits on.
                 // Assigning the property also replays each board's stored tool.
-                AttachedBoardList = BoardInfo.GetInstance(proxyClient).WindowLocation(r.RectangleFromRect());
+                AttachedBoardList = BoardInfo.GetInstance(proxyClient).WindowLocation(RectHelpers.RectangleFromRect(r));
                 
                 if (previouslyRegisteredChildren != null)
                 {
@@ -376,6 +378,43 @@ namespace SBSDKUtilities
                 Disconnect();
                 InitializeSBSDKProxyClient();
             }
+        }
+
+        /// <summary>
+        /// Connects to TaldaTor with the target window attached for XML annotations and takes its
+        /// tool changes; the timer checks every 30 s that the proxy still sends (it sends a
+        /// keep-alive every 10 s when idle).
+        /// </summary>
+        private void InitializeSBSDKProxyClient()
+        {
+            try
+            {
+                proxyClient = new SBSDKProxyClient();
+                proxyClient.OnXMLToolChanged += SbsdkEvents_OnXMLToolChange;
+                proxyClient.OnXMLAnnotation += SbsdkEvents_OnXMLAnnotation;
+                proxyClient.AttachHWND(_hWnd, SBSDKWindowOptions.SBSDKWO_XML_Events);
+                if (proxyTimer == null)
+                {
+                    proxyTimer = new Timer();
+                    proxyTimer.Interval = 30000;
+                    proxyTimer.Tick += proxyTimer_Tick;
+                }
+                proxyTimer.Start();
+                _bConnected = true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException("XmlAnnotWindowHandler:InitializeSBSDKProxyClient", ex);
+            }
+        }
+
+        /// <summary>
+        /// The second connection, for the child windows, which send their contacts.
+        /// </summary>
+        private void InitChildProxyClient()
+        {
+            childProxyClient = new SBSDKProxyClient();
+            childProxyClient.OnMultiPointContact += proxy_OnMultiPointContact;
         }
 
         private void proxy_OnMultiPointContact(int hWnd, ContactType iState, int lTimeStamp, int iId,
@@ -757,8 +796,8 @@ namespace SBSDKUtilities
 
         /// <summary>
         /// The handler to perfrom when we receive an ontoolchange call. we don't expect these calls on every
-        /// WM_POINTERUPDATE but only when the tool state changes. the ontoolchange calls (contains tags
-        /// <tool_contact ...)
+        /// WM_POINTERUPDATE but only when the tool state changes. the ontoolchange calls (contains
+        /// source="tool contact")
         /// </summary>
         /// <param name="iBoardNumber">the board for which we have received the tool state change</param>
         /// <param name="bstrXMLTool"></param>
@@ -766,8 +805,8 @@ namespace SBSDKUtilities
         {
             SBSDKHelper.ToolType previousToolType = m_lastToolType;
             int pointerId = SBSDKHelper.GetPointerIDFromToolchange(bstrXMLTool);
-            // Changes without tool_contact always ask listeners to update.
-            bool bForcePCAUpdate = bForce || (!bstrXMLTool.Contains("tool_contact"));
+            // Changes without tool contact always ask listeners to update.
+            bool bForcePCAUpdate = bForce || (!bstrXMLTool.Contains("tool contact"));
 
             if (bstrXMLTool.StartsWith("<no_tool"))
             {

@@ -51,7 +51,15 @@ namespace TorneNex
 		/// </summary>
 		DisableGestures = 0x20,
 		DisableNativeHoverSupport = 0x40,
-		Toplevel = 0x80
+		Toplevel = 0x80,
+
+		/// <summary>
+		/// The PowerPoint add-in's slide-show acetate: show where the pointer is, filter the
+		/// points of strokes, take board touch.
+		/// </summary>
+		DRAW_POINTER_POSITION = 0x100,
+		FILTER_POINTS = 0x200,
+		TOUCH_MODE = 0x400
 	};
 
 		/// <summary>

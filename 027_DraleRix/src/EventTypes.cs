@@ -44,6 +44,7 @@ namespace DraleRix
     public enum SBSDKWindowGestureProperties
     {
         Default = 0,
+        PaintThroughUserInteractive = 1,
         SendThroughOS = 2,
         SendNone = 4,
         OSSpecificDefault = 5
@@ -56,6 +57,7 @@ namespace DraleRix
     public enum SBSDKWindowContactProperties
     {
         Default = 0,
+        PaintThroughUserInteractive = 1,
         MouseNever = 2,
         MouseAlways = 3
     }

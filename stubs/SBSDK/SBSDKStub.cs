@@ -20,7 +20,8 @@ namespace SBSDKComWrapperLib
         }
     }
 
-    /// <summary>The board device that every SDK object of the process talks to.</summary>
+    /// <summary>The board device that every SDK object of the process talks to. Board numbers
+    /// start at 1, as the SDK's do: board n is Boards[n - 1].</summary>
     public static class SBSDKDevice
     {
         public static readonly List<SBSDKBoard> Boards = new List<SBSDKBoard> { new SBSDKBoard(0, 0, 1920, 1080) };
@@ -41,7 +42,7 @@ namespace SBSDKComWrapperLib
 
         internal static SBSDKBoard Board(int boardNumber)
         {
-            return boardNumber >= 0 && boardNumber < Boards.Count ? Boards[boardNumber] : null;
+            return boardNumber >= 1 && boardNumber <= Boards.Count ? Boards[boardNumber - 1] : null;
         }
 
         internal static _SBCSDK_BOARD_STATUS Status(int boardNumber)
@@ -57,7 +58,7 @@ namespace SBSDKComWrapperLib
         }
 
         /// <summary>A contact on a board over window hWnd: every SDK object with that window attached gets it.</summary>
-        public static void RaiseContact(int hWnd, int id, _SBCSDK_CONTACT_STATE state, float x, float y, int boardNumber = 0)
+        public static void RaiseContact(int hWnd, int id, _SBCSDK_CONTACT_STATE state, float x, float y, int boardNumber = 1)
         {
             lock (PointerBoards) PointerBoards[id] = boardNumber;
             foreach (SBSDKBaseClass2 sdk in Live().Where(o => o.sendContacts && o.attached.ContainsKey(hWnd)))
@@ -149,7 +150,7 @@ namespace SBSDKComWrapperLib
 
         public void SBSDKSendToolChangesForAllBoards(_SBCSDK_TOOL_DETAIL iToolDetail)
         {
-            for (int i = 0; i < SBSDKDevice.Boards.Count && SBSDKDevice.ToolXml != null; i++) RaiseToolChange(i, SBSDKDevice.ToolXml);
+            for (int i = 1; i <= SBSDKDevice.Boards.Count && SBSDKDevice.ToolXml != null; i++) RaiseToolChange(i, SBSDKDevice.ToolXml);
         }
 
         public bool SBSDKIsABoardConnected() { return SBSDKGetConnectedBoardCount() > 0; }
@@ -184,7 +185,7 @@ namespace SBSDKComWrapperLib
         public int SBSDKGetToolWidth(int iPointerID) { return 0; }
         public bool SBSDKIsBoardProjected(int iPointerID) { return true; }
         public bool SBSDKGetSoftwareVersion(out int iMajor, out int iMinor, out int iUpdate, out int iBuild) { iMajor = iMinor = iUpdate = iBuild = 0; return false; }
-        public int SBSDKGetCurrentBoard() { return 0; }
+        public int SBSDKGetCurrentBoard() { return 1; }
         public void SBSDKGetCurrentTool() { }
         public void SBSDKSetSendMouseEvents(int hAttachedWnd, _SBCSDK_MOUSE_EVENT_FLAG iTools, int iPointerID) { }
         public void SBSDKGetMultiPointerMode(int iBoardNumber) { }

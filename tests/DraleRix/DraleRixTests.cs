@@ -33,7 +33,7 @@ namespace VelleVio.Tests
         {
             SBSDKDevice.Boards.Clear();
             SBSDKDevice.Boards.Add(new SBSDKBoard(1920, 100, 3200, 900));
-            Assert.Equal(new Rectangle(1920, 100, 1280, 800), new SBSDKInstance(702, false).GetBoardRect(0));
+            Assert.Equal(new Rectangle(1920, 100, 1280, 800), new SBSDKInstance(702, false).GetBoardRect(1));
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace VelleVio.Tests
     [Collection("SBSDKDevice")]
     public class TaldaTorTests
     {
-        static readonly Lazy<Uri> Host = new Lazy<Uri>(() =>
+        internal static readonly Lazy<Uri> Host = new Lazy<Uri>(() =>
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -82,9 +82,9 @@ namespace VelleVio.Tests
             Assert.True(c.Proxy.CheckConnection(id));
 
             Assert.Equal(2, c.Proxy.GetBoardCount());
-            Assert.Equal(SBSDKBoardStatus.Ok, c.Proxy.GetBoardStatus(0));
-            Assert.Equal(SBSDKBoardStatus.SBSDK_BoardNotAvailable, c.Proxy.GetBoardStatus(1));
-            RECT r = c.Proxy.GetBoardRect(1);
+            Assert.Equal(SBSDKBoardStatus.Ok, c.Proxy.GetBoardStatus(1));
+            Assert.Equal(SBSDKBoardStatus.SBSDK_BoardNotAvailable, c.Proxy.GetBoardStatus(2));
+            RECT r = c.Proxy.GetBoardRect(2);
             Assert.Equal(new[] { 1920, 100, 1280, 800 }, new[] { r.x, r.y, r.width, r.height });
 
             SBSDKDevice.RaiseXMLAnnotation(501, "<polyline points=\"1,2\"/>");

@@ -219,7 +219,7 @@ namespace TelbeNor
                 ActionRequested(this, requestType, args);
         }
 
-        void Handler_DismissContextMenu()
+        internal void Handler_DismissContextMenu()
         {
             if (DismissContextMenu != null)
                 DismissContextMenu(this);
@@ -237,7 +237,7 @@ namespace TelbeNor
                 OnPageAdvance(this, direction);
         }
 
-        void Handler_ActivateSlideShow()
+        internal void Handler_ActivateSlideShow()
         {
             try
             {
@@ -270,7 +270,7 @@ namespace TelbeNor
                 SlideChanged(this, beforeChangeIndex);
         }
 
-        void Handler_CheckSlideTransition()
+        internal void Handler_CheckSlideTransition()
         {
             if (CheckSlideTransition != null)
                 CheckSlideTransition(this);

@@ -5,6 +5,7 @@ using DraveZo;
 using DraveZo.SBSDK;
 using System.Windows.Media;
 using System.Linq;
+using InputType = SBSDKUtilities.InputType;
 
 namespace TelbeNor
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using VellaNia;
 using DraveZo;
 using VelleVio.PPTToolbar;
-using DraveZo.SBSDK;
 using System.Collections.Generic;
 using TorneNex;
 using SBSDKUtilities;
@@ -62,7 +61,7 @@ namespace TelbeNor
 
                     // Gestures are forwarded only from this point on. Any raised before the
                     // overlay loads are not relayed.
-                    _acetate.Gesture += new GestureHandler(_acetate_Gesture);
+                    _acetate.Gesture += new VellaNia.GestureHandler(_acetate_Gesture);
                 }
 
                 if (bLoaded && _loadedEvent != null)
@@ -72,7 +71,7 @@ namespace TelbeNor
             }
         }
 
-        internal event GestureHandler Gesture;
+        internal event VellaNia.GestureHandler Gesture;
         /// <summary>
         /// Relays overlay gestures to this class's subscribers. With none attached, the gesture is
         /// dropped.
@@ -115,6 +114,7 @@ namespace TelbeNor
             _mode = mode;
             _readingMode = readingMode;
             _hasAttachedBoard = hasAttachedBoard;
+            _state = pptInfoProvider as PresentationState;
 
             _toolSource = new PresentationToolSource();
 

@@ -28,11 +28,8 @@ using OWnd = Microsoft.Office.Interop.PowerPoint.DocumentWindow;
 using OWnds = Microsoft.Office.Interop.PowerPoint.DocumentWindows;
 using OPres = Microsoft.Office.Interop.PowerPoint.Presentation;
 using OPress = Microsoft.Office.Interop.PowerPoint.Presentations;
-using OSel = Microsoft.Office.Interop.PowerPoint.Selection;
 using OSlide = Microsoft.Office.Interop.PowerPoint.Slide;
-using OSlideRange = Microsoft.Office.Interop.PowerPoint.SlideRange;
 using OSlides = Microsoft.Office.Interop.PowerPoint.Slides;
-using OSlidesRange = Microsoft.Office.Interop.PowerPoint.SlideRange;
 using Microsoft.Office.Tools;
 using Microsoft.Office.Tools.Ribbon;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
@@ -42,7 +39,7 @@ namespace TelbeNor
 {
 	[PermissionSet(SecurityAction.Demand, Name="FullTrust")]
     [StartupObject(0)]
-    public sealed partial class VelleVioPowerPointAddin : Microsoft.Office.Tools.AddInBase, IMSOHandler
+    public sealed partial class VelleVioPowerPointAddin : Microsoft.Office.Tools.AddInBase, SBSDKUtilities.IMSOHandler
     {
 		private class PresentationData
 		{
@@ -728,7 +725,7 @@ namespace TelbeNor
 					ClientPointToDocumentPoint(state, line.points[0], out left, out top);
 					int startSlideIndex = 0;
 					int slideIndex = slideIdx != -1 ? slideIdx : state.GetCurrentSlideIndex(out startSlideIndex);
-					FreeformBuilder fb = Application.ActivePresentation.Slides[slideIndex].Shapes.BuildFreeform(MsoEditingType.msoEditingAuto,
+					FreeformBuilder fb = state.Presentation.Slides[slideIndex].Shapes.BuildFreeform(MsoEditingType.msoEditingAuto,
 						   left, // The left position of the freeform's start point.
 						   top); // The top position of the freeform's start point.
 					int nbPoints = line.points.Count;
@@ -811,7 +808,7 @@ namespace TelbeNor
 			int slideIndex = state.GetCurrentSlideIndex(out startSlideIndex);
 			if (state.Drawing.Annotations.ContainsKey(slideIndex))
 			{
-				Rect rect = new Rect(p.X - EraserRadius, p.Y - EraserRadius, 20, 20);
+				Rect rect = new Rect(p.X - EraserRadius, p.Y - EraserRadius, 2 * EraserRadius, 2 * EraserRadius);
 				float left, top;
 				ClientPointToDocumentPoint(state, rect.TopLeft, out left, out top);
 				System.Drawing.Point topLeft = new System.Drawing.Point((int)left, (int)top);
@@ -1367,7 +1364,7 @@ namespace TelbeNor
 								rect = state.Geometry.Rect;
 								if (rect.Contains(mousePoint))
 								{
-									System.Drawing.Point ptMouseUp = SBSDKUtilities.PointHelper.PointToDrawingPoint(mousePoint);
+									System.Drawing.Point ptMouseUp = PointHelper.PointToDrawingPoint(mousePoint);
 									IntPtr hwnd = NativeInterop.GetInstance().WindowFromPoint(ptMouseUp);
 									IntPtr hwndTrayTopLevel = FindWindow("SMART_FTOOL_6", "Floating Tools");
 									IntPtr hwndTray = hwndTrayTopLevel != IntPtr.Zero ? NativeInteropMethods.GetWindow(hwndTrayTopLevel, NativeInteropMethods.GetWindow_Cmd.GW_CHILD) : IntPtr.Zero;
@@ -1468,8 +1465,7 @@ namespace TelbeNor
 					_presentationData[iUnknown].AlreadyWarnedPresentation = true;
 					Rect rect = NativeInteropHelpers.GetWindowRectEx(new IntPtr(Wn.HWND));
 					m_reducedFnPromptPresentation = new SBSDKUtilities.ReducedFunctionalityPrompt(
-						SBSDKUtilities.ReducedFunctionalityPrompt.ProblemType.
-							PRESENTATION_IN_BACKGROUND_WITH_FINAL_SET);
+						SBSDKUtilities.ReducedFunctionalityPrompt.ProblemType.Presentation);
 					m_reducedFnPromptPresentation.Left = (rect.Left + 20) / dpiX;
 					m_reducedFnPromptPresentation.Top = (rect.Bottom - 40) / dpiY - 100;
 					m_reducedFnPromptPresentation.Show();
@@ -1642,16 +1638,6 @@ namespace TelbeNor
 					break;
 				case DraveZo.GestureType.SWIPE_RIGHT:
 					if (ptEnd.X > ptStart.X)
-					{
-						connector.Dispatcher.BeginInvoke(new PresentationState.PresentationStateEventHandler(NextButtonClicked), state);
-					}
-					else
-					{
-						connector.Dispatcher.BeginInvoke(new PresentationState.PresentationStateEventHandler(PreviousButtonClicked), state);
-					}
-					break;
-				case DraveZo.GestureType.HOLD:
-					if (ptEnd.X < ptStart.X)
 					{
 						connector.Dispatcher.BeginInvoke(new PresentationState.PresentationStateEventHandler(NextButtonClicked), state);
 					}
@@ -2405,7 +2391,7 @@ namespace TelbeNor
 					{
 						if (names.Count > 1)
 						{
-							newShapes = Application.ActivePresentation.Slides[slideIndex].Shapes.Range(names.ToArray());
+							newShapes = state.Presentation.Slides[slideIndex].Shapes.Range(names.ToArray());
 							Shape group = newShapes.Group();
 							group.Name = String.Format("VelleVioShape-Group{0}", previousGroupId);
 						}
@@ -2421,18 +2407,18 @@ namespace TelbeNor
 					}
 					if (s.Highlighter)
 					{
-						sh.Tags.Add("highlighter", "true");
+						sh?.Tags.Add("highlighter", "true");
 					}
 					else
 					{
-						sh.Tags.Add("highlighter", "false");
+						sh?.Tags.Add("highlighter", "false");
 					}
 
 					previousGroupId = s.GroupId;
 				}
 				if (names.Count > 1)
 				{
-					newShapes = Application.ActivePresentation.Slides[slideIndex].Shapes.Range(names.ToArray());
+					newShapes = state.Presentation.Slides[slideIndex].Shapes.Range(names.ToArray());
 					// There is a buggy case, don't delete the catch
 					try
 					{

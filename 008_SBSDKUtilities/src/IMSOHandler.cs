@@ -1,8 +1,4 @@
-using TorneNex;
-using System.Windows.Forms;
-using TorneNex.Interact;
-
-namespace TelbeNor
+namespace SBSDKUtilities
 {
     /// <summary>
     /// IMSOHandler Interface
