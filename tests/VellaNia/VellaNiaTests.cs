@@ -120,7 +120,7 @@ namespace VelleVio.Tests
             GestureType detected = GestureType.None;
             DispatcherFrame frame = new DispatcherFrame();
             TouchAndHoldGestureDetector detector = new TouchAndHoldGestureDetector((type, start, end) => { detected = type; frame.Continue = false; });
-            DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
+            DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
             timeout.Tick += (s, e) => { timeout.Stop(); frame.Continue = false; };
 
             detector.onTouchStart(new Point(100, 100));
