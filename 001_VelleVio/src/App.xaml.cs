@@ -23,6 +23,8 @@ namespace VelleVio
         /// </summary>
         private Thread m_mousehookThread;
 
+        private MemoryMappedFile m_mmfShutdownFlag;
+
         /// <summary>
         /// Global mouse hook object for monitoring toolbar autohide
         /// </summary>
@@ -147,6 +149,8 @@ namespace VelleVio
                     }
                 }
             }
+
+            WatchShutdownFlag();
 
             // In case irregards are set, we will start it before we check the Share SBSDK settings not to mess the started Shared SBSDK Proxy
             if (!bIsAutoRun)
@@ -298,6 +302,28 @@ namespace VelleVio
             }
         }
 
+        /// <summary>
+        /// The running instance keeps the shared flag open and ends itself once a "-stop" launch
+        /// (KillAllRunningInstances) has set it.
+        /// </summary>
+        private void WatchShutdownFlag()
+        {
+            try
+            {
+                m_mmfShutdownFlag = MemoryMappedFile.CreateOrOpen("Local\\VelleVio.ShutdownFlag", 4);
+                MemoryMappedViewAccessor accessor = m_mmfShutdownFlag.CreateViewAccessor(0, 4);
+                accessor.Write(0, 0);
+                DispatcherTimer timer = new DispatcherTimer();
+                timer.Interval = TimeSpan.FromSeconds(1);
+                timer.Tick += (s, a) => { if (accessor.ReadInt32(0) == 1) Shutdown(); };
+                timer.Start();
+            }
+            catch (Exception e)
+            {
+                Logger.LogException(MethodBase.GetCurrentMethod().DeclaringType.Name + ":" + MethodBase.GetCurrentMethod().Name, e);
+            }
+        }
+
         private void StartUsageTracking()
         {
             int participationState = 0;
@@ -415,9 +441,9 @@ namespace VelleVio
                 return;
             }
 
-            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.WORD);
-            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.EXCEL);
-            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.POWERPOINT);
+            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.OFFICE_WORD);
+            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.OFFICE_EXCEL);
+            PrinoVia.OfficeAddinUtils.InstallOfficeAddin(installPath, PrinoVia.OfficeApps.OFFICE_PPT);
 
             // Starting SI 2.2, we  now have drop shadows on by default,
             // With the introduction of a new registry setting "Dropshadows"

@@ -108,7 +108,7 @@ namespace VelleVio
 
       try
       {
-        using (NamedPipeServerStream pipeServer = new NamedPipeServerStream(uniquePipeName, PipeDirection.InOut, MaxInstances, PipeTransmissionMode.Message, PipeOptions.Asynchronous))
+        using (NamedPipeServerStream pipeServer = new NamedPipeServerStream(uniquePipeName, PipeDirection.InOut, MaxInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
         {
           _pipeServer = pipeServer;
 
@@ -186,9 +186,7 @@ namespace VelleVio
           messageReader.AddData(buffer, bytesCount);
 
           string message;
-          bool messageOk = messageReader.GetCompleteMessage(out message);
-
-          if (messageOk)
+          while (messageReader.GetCompleteMessage(out message))
           {
             // got a message
             Logger.Log(LogLevel.Debug, "CommsServerInstance:ReadCallback", "Finished Async Read: {0}", message);

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 
 using DraveZo;
 using DraveZo.SBSDK;
+using InputType = DraveZo.SBSDK.InputType;
 using BelnoRex;
 using VelleVioOverlayBase;
 using DraleRix;
@@ -51,7 +52,7 @@ namespace VelleVio
         int m_lastToolPointID;
         System.Windows.Media.Color m_penColor = InkTool.Black;
         bool m_bIsPrimary;
-        bool bIsClosing = false;
+        internal bool bIsClosing = false;
         int m_lastBoardIdForMouse;
         DraveZo.SBSDK.GenericConsumer _sbsdkConsumer;
         private SolidColorBrush desktopOverlaySolidColorBrush = new SolidColorBrush(System.Windows.Media.Colors.LightSlateGray);
@@ -69,7 +70,7 @@ namespace VelleVio
             m_primaryOverlay = this;
             OverlayTransparency = true;
             inkController.WindowEnumerator.ForegroundWindowChanged += new WindowEnumerator.ForegroundWindowChangedHandler(WindowEnumerator_ForegroundWindowChanged);
-            m_inkController.SBSDKConnectorInstance.BoardNumberChanged += new DraleRix.BoardNumberChangeHandler(m_inkController_BoardNumberChanged);
+            m_inkController.BoardNumberChanged += new DraleRix.BoardNumberChangeHandler(m_inkController_BoardNumberChanged);
         }
 
         InkTool m_lasToolForHID;
@@ -231,11 +232,11 @@ namespace VelleVio
                 }
 
                 //Register ourselves for contact input action
-                m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktopOverlay.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.CapturesContacts, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
+                m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktopOverlay.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
                 if (m_bIsPrimary)
                 {
-                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktop.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.NoContactFlags, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
-                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndShellDefView.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.NoContactFlags, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
+                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktop.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
+                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndShellDefView.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
                 }
             }
             catch (Exception ex)
@@ -356,7 +357,7 @@ namespace VelleVio
                         {
                             targetOverlay = new DesktopOverlayWindow(m_inkController, boardRect);
                             m_overlayWindows[boardId] = targetOverlay;
-                            m_inkController.SBSDKConnectorInstance.OnToolChange += targetOverlay.Helper_OnToolChange;
+                            m_inkController.OnToolChange += targetOverlay.Helper_OnToolChange;
                             targetOverlay.Helper_OnToolChange(boardId, pointerId, tool, inputTypes);
                         
                         }
@@ -1317,8 +1318,8 @@ namespace VelleVio
         #endregion
 
         /// <summary>
-        /// Only closes that come from RemoveDesktopOverlay or the primary overlay's Closed handler,
-        /// which set bIsClosing first, are allowed; any other close request is cancelled.
+        /// Only closes that come from RemoveDesktopOverlay, the primary overlay's Closed handler or
+        /// MainWindow's close, which set bIsClosing first, are allowed; any other close request is cancelled.
         /// </summary>
         private void DesktopOverlayFrame_Closing(object sender, CancelEventArgs e)
         {

@@ -291,7 +291,7 @@ namespace VelleVio
                         var reply = msg.CreateResponse();
                         reply.AddParam(CommsMsg.AuthTokenTag, (token != null) ? token : "");
                         reply.SetResponseId(msg.Id);
-                        SendMessage(reply);
+                        sender.SendMessage(reply);
 
                         sender.AuthToken = token;
                         return;
@@ -301,7 +301,7 @@ namespace VelleVio
                     {
                         var reply = msg.CreateResponse();
                         reply.AddParam(CommsMsg.StatusTag, "AuthFailed");
-                        SendMessage(reply);
+                        sender.SendMessage(reply);
                         return;
                     }
 
@@ -365,7 +365,7 @@ namespace VelleVio
                             {
                                var reply = msg.CreateResponse();
                                //These messages are deprecated and never return true, they are being left here to avoid breaking api
-                               SendMessage(reply);
+                               sender.SendMessage(reply);
 
                             } break;
                         #endregion
@@ -479,7 +479,7 @@ namespace VelleVio
 
                                 var reply = msg.CreateResponse();
                                 reply.AddParam(CommsMsg.StatusTag, CommsMessage.ToString(wasChanged));
-                                SendMessage(reply);
+                                sender.SendMessage(reply);
                             } break;
                         #endregion
                         case CommsMsgType.SettingUpdated:
@@ -490,15 +490,8 @@ namespace VelleVio
                         case TorneNex.Messages.CommsMsgType.FindOverlayWindow:
                             {
                                 var overlayParent = new IntPtr(msg.GetAsInt(TorneNex.Messages.CommsMsg.HWNDTag));
-                                var level = OverlayAccessLevel.ReadOnly;
-                                try 
-                                {
-                                    level = (OverlayAccessLevel)msg.GetAsInt(CommsMsg.AccessLevelTag);
-                                }
-                                catch (Exception)
-                                {
-                                    //Exception just means this isnt one of the new messages
-                                }
+                                //Older messages carry no access level
+                                var level = msg.ContainsKey(CommsMsg.AccessLevelTag) ? (OverlayAccessLevel)msg.GetAsInt(CommsMsg.AccessLevelTag) : OverlayAccessLevel.ReadOnly;
 
                                 var id = _controller.FindOverlayRequest(overlayParent, msg.GetAsBool(TorneNex.Messages.CommsMsg.ForceCreateTag));
                                 var acetateWindow = IntPtr.Zero;

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using System.IO.MemoryMappedFiles;
 
 using BelnoRex;
-using SLATEAPI;
 using DraveZo;
 using VellaNia;
 using ObtaDor;
@@ -195,6 +194,7 @@ namespace VelleVio
                     // Detaches the same handler that was attached in MainWindow_Loaded before the
                     // overlay closes.
                     _sbsdkConnector.OnToolChange -= m_desktopOverlay.Helper_OnToolChange;
+                    m_desktopOverlay.bIsClosing = true;
                     m_desktopOverlay.Close();
                 }
 

@@ -130,7 +130,7 @@ namespace VelleVio
                 {
                     // The file name must match exactly, case included. A file with the same name
                     // in any subfolder is also skipped.
-                    if (!System.IO.Path.GetFileName(fileName).Equals("OverlayBase.dll"))
+                    if (!System.IO.Path.GetFileName(fileName).Equals("VelleVioOverlayBase.dll"))
                     {
                         try
                         {
@@ -141,7 +141,7 @@ namespace VelleVio
 
                             foreach (Type type in assembly.GetExportedTypes())
                             {
-                                if ((type.GetInterface("VelleVio.OverlayBase.IOverlay") != null))
+                                if ((type.GetInterface("VelleVioOverlayBase.IOverlay") != null))
                                 {
 
                                     // Create an instance of this overlay

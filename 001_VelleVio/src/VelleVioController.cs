@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Input;
 using DraleRix;
 using Microsoft.Win32;
 using PrinoVia;
@@ -1360,7 +1359,7 @@ namespace VelleVio
                 {
                 }
             }
-            ToolbarState defToolbarState = SettingsHelper.GetToolbarStateFromSettings();
+            ToolbarState defToolbarState = SettingsHelper.GetToolbarStateFromSettings(BoardInfo.GetInstance().HasAttachedBoard());
             App.defaultToolbarState = defToolbarState;
             foreach (IOverlay overlay in m_overlays.Values)
             {

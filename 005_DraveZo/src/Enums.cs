@@ -65,6 +65,7 @@ namespace DraveZo
     public enum ToolbarState
     {
         ShowAlways = 0, Auto = ShowAlways, Attached = ShowAlways, None = ShowAlways, NONE = ShowAlways, ORIGINAL_TOOLBAR = ShowAlways, OVERLAYCLOSING = ShowAlways,
+        VISIBLE = ShowAlways, VISIBLE_Y_TOOLS = ShowAlways, // 021's Office tools panel shows through MenuPanelInactive, not a state
         ShowIfForeground = 1, FEATUREPANEL = ShowIfForeground, TrackingOnly = ShowIfForeground,
         ShowTemporary = 2, FEATURETILE = ShowTemporary, FullScreen = ShowTemporary, // hidden over a full-screen window until shown for a while
         HIDDEN = 3, Hiding = HIDDEN, TRANSITION = HIDDEN, TB_HIDE = HIDDEN, TrackingAndAttached = HIDDEN, // shown only on a window with ink

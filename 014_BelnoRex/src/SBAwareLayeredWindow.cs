@@ -1,3 +1,4 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VelleVio.Tests")]
 namespace BelnoRex
 {
   /// <summary>

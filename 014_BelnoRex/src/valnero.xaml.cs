@@ -17,7 +17,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.TextFormatting;
-using RenteMex.View.FlyoutPanel;
+using InputType = DraveZo.SBSDK.InputType;
 
 namespace BelnoRex
 {
@@ -83,7 +83,7 @@ namespace BelnoRex
 			InkLayerComponent.SendMouseLeftClickRequired += InkLayerComponent_SendMouseLeftClickRequired;
 
 			InkLayerComponent.BoardAwareInkLayerResizeNeeded += InkLayerComponent_NoteWindowResize;
-			InkLayerComponent.Loaded += NoteWindow_Loaded;
+			InkLayerComponent.Loaded += InkLayerComponent_SBAwareInkLayerLoaded;
 			InkLayerComponent.NonToolBarClicked += Note_NonToolBarClicked;
 			InkLayerComponent.ToolSource = this;
 			InkLayerComponent.ToolChanger = this;
@@ -222,7 +222,7 @@ namespace BelnoRex
 					InkTool secondPenTool = null;
 					// The second pen tool competes for the HID pen slot on equal terms, by
 					// creation time.
-					if (supportsPenId && m_helper.GetSecondPenTool(boardId, ref secondPenTool))
+					if (supportsPenId && m_helper.GetSecondPenTool(boardId, out secondPenTool))
 					{
 						if (NoBoardsOrHIDOnly())
 						{
@@ -1297,7 +1297,7 @@ namespace BelnoRex
 				if (BoardInfo.GetInstance().SupportsPenId(boardNum))
 				{
 					InkTool secondPenTool = null;
-					if (m_helper.GetSecondPenTool(boardNum, ref secondPenTool))
+					if (m_helper.GetSecondPenTool(boardNum, out secondPenTool))
 					{
 						if (latestTool == null ||
 							(latestTool != null && secondPenTool != null && secondPenTool.CreationTimestamp > latestTool.CreationTimestamp))
@@ -1516,7 +1516,7 @@ namespace BelnoRex
 				{
 					int boardId = m_helper.GetSBSDKConnector().GetBoardIdFromPointerId(pointerId);
 					inputType = GetLatestInputType(boardId);
-					SetSBSDKToolEx(boardId, inputType, tool, pointerId: pointerId, width: width, color: color, isHighlighter: isHighlighter);
+					SetSBSDKToolEx(boardId, inputType, tool, pointerID: pointerId, width: width, color: color, isHighlighter: isHighlighter);
 				}
 				else
 				{

@@ -8,14 +8,12 @@ namespace BrabeVan {
     using DraveZo;
     using DraveZo.SBSDK;
     using mshtml;
-    using SHDocVw;
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Win32;
     using System.Windows.Threading;
     using System.Windows.Interop;
     using System.Runtime.InteropServices.ComTypes;
-    using RenteMex;
 
     [ComImport, Guid("6d5140c1-7436-11ce-8034-00aa006009fa"),
     InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
@@ -493,7 +491,7 @@ namespace BrabeVan {
                 IntPtr hWndBingBar = NativeInteropMethods.FindWindow("WingWindow", null);
                 if (hWndBingBar != IntPtr.Zero) {
                     uint dwProcessId = 0;
-                    NativeInteropMethods.GetWindowThreadProcessId(hWndBingBar, ref dwProcessId);
+                    NativeInteropMethods.GetWindowThreadProcessId(hWndBingBar, out dwProcessId);
                     // Only a popup in the same process as this IE window's Bing toolbar is
                     // reported.
                     if ((int)dwProcessId == iProcId) {
@@ -519,7 +517,7 @@ namespace BrabeVan {
                         string strClassName = NativeInteropHelpers.GetClassNameWrapper(hWnd);
                         if (strClassName == "BingToolBand") {
                             uint dwProcessId = 0;
-                            NativeInteropMethods.GetWindowThreadProcessId(hWnd, ref dwProcessId);
+                            NativeInteropMethods.GetWindowThreadProcessId(hWnd, out dwProcessId);
                             m_iBingProcess = (int)dwProcessId;
                         }
                     }
@@ -538,7 +536,7 @@ namespace BrabeVan {
                 IntPtr hWndGoogleBar = NativeInteropMethods.FindWindow("SysShadow", null);
                 if (hWndGoogleBar != IntPtr.Zero) {
                     uint dwProcessId = 0;
-                    NativeInteropMethods.GetWindowThreadProcessId(hWndGoogleBar, ref dwProcessId);
+                    NativeInteropMethods.GetWindowThreadProcessId(hWndGoogleBar, out dwProcessId);
                     if ((int)dwProcessId == iProcId) {
                         IntPtr previous = NativeInteropMethods.GetWindow(hWndGoogleBar, NativeInteropMethods.GetWindow_Cmd.GW_HWNDPREV);
                         string prevClassName = NativeInteropHelpers.GetClassNameWrapper(previous);
@@ -568,7 +566,7 @@ namespace BrabeVan {
                         string strClassName = NativeInteropHelpers.GetClassNameWrapper(hWnd);
                         if (strClassName == "Search Box") {
                             uint dwProcessId = 0;
-                            NativeInteropMethods.GetWindowThreadProcessId(hWnd, ref dwProcessId);
+                            NativeInteropMethods.GetWindowThreadProcessId(hWnd, out dwProcessId);
                             m_iGoogleToolbarProcess = (int)dwProcessId;
                         }
                     }

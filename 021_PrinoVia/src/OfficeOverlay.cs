@@ -8,6 +8,7 @@ using System.Globalization;
 using DraleRix;
 using RenteMex;
 using RenteMex.View;
+using ToolbarMain = RenteMex.View.ToolbarMain;
 using LorlaLia;
 using System.Windows.Threading;
 
@@ -114,16 +115,21 @@ namespace PrinoVia
                 if (_bAlwaysOnMode && !SettingsHelper.IsMPPEInstalledAndActivated(false))
                     _bAlwaysOnMode = false;
             }
+            Initialize();
         }
 
         /// <summary>
         /// We really need to do this stuff AFTER the overlay loop has been started.
-        /// There fore this will be called from the TrackingController after the overlay loop has been started.
+        /// It runs at the end of the constructor, once the base constructor has started the overlay loop.
         /// 
         /// With that in mind, Do "not" do your init in the constructor.
         /// </summary>
         public override void Initialize()
         {
+            // The base constructor calls this before the constructor above has set the timer,
+            // panel and settings up; that constructor calls it again at its end.
+            if (_toolbarToolPanel == null)
+                return;
             // The timer starts before base initialization, so the 5-second wait begins when the
             // overlay loop is running.
             addinConnectTimer.Start();

@@ -1,18 +1,12 @@
 using System.Windows;
-using WindowTracker;
 using VelleVioOverlayBase;
 using RenteMex;
-using SMARTBoard;
 using DraveZo;
 using System.Security.Principal;
 
 
 namespace PrinoVia
 {
-    /// <summary>
-    /// The argument reports whether ink writing over the application is turned on.
-    /// </summary>
-    public delegate void WriteOverEnabledHandler(bool bVelleVioEnabled);
     /// <summary>
     /// Identifies which office application the overlay is attached to.
     /// </summary>

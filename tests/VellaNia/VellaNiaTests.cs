@@ -117,16 +117,22 @@ namespace VelleVio.Tests
 
         private static GestureType RunHold(Point moveTo)
         {
+            // On a thread of its own, so no other test's dispatcher work shares its timers.
             GestureType detected = GestureType.None;
-            DispatcherFrame frame = new DispatcherFrame();
-            TouchAndHoldGestureDetector detector = new TouchAndHoldGestureDetector((type, start, end) => { detected = type; frame.Continue = false; });
-            DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
-            timeout.Tick += (s, e) => { timeout.Stop(); frame.Continue = false; };
+            Thread thread = new Thread(() =>
+            {
+                DispatcherFrame frame = new DispatcherFrame();
+                TouchAndHoldGestureDetector detector = new TouchAndHoldGestureDetector((type, start, end) => { detected = type; frame.Continue = false; });
+                DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
+                timeout.Tick += (s, e) => { timeout.Stop(); frame.Continue = false; };
 
-            detector.onTouchStart(new Point(100, 100));
-            detector.onTouchMove(moveTo);
-            timeout.Start();
-            Dispatcher.PushFrame(frame);
+                detector.onTouchStart(new Point(100, 100));
+                detector.onTouchMove(moveTo);
+                timeout.Start();
+                Dispatcher.PushFrame(frame);
+            });
+            thread.Start();
+            thread.Join();
             return detected;
         }
 

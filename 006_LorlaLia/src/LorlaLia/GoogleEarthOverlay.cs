@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorneNex;
+using IOverlay = VelleVioOverlayBase.IOverlay;
 using VelleVioOverlayBase;
 using DraveZo;
 using ObtaDor;
@@ -24,6 +25,8 @@ namespace LorlaLia
         /// from the render windows.
         /// </summary>
         private const int WS_SYSMENU = 0x80000;
+        // Gestures on the Google Earth windows go through to the OS, which Google Earth handles itself.
+        private const SBSDKWindowGestureProperties PROPERTY_ALL = SBSDKWindowGestureProperties.SendThroughOS;
 
         private static readonly object _activeOverlaysSync = new object();
         
@@ -135,7 +138,7 @@ namespace LorlaLia
 
             // Windows are registered as touchable only when the overlay is configured as top
             // level.
-            SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
+            SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.MouseAlways : SBSDKWindowContactProperties.Default;
             m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
             m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, secondaryWin.ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
         }
@@ -205,7 +208,7 @@ namespace LorlaLia
                         return;
                     }
 
-                    SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
+                    SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.MouseAlways : SBSDKWindowContactProperties.Default;
                     m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
                     // This registers m_hWndAttached, not the window from the current loop
                     // iteration.

@@ -3,12 +3,12 @@ using System.Windows;
 using System.Runtime.InteropServices;
 
 using DraveZo;
-using libUsageTracking;
 using System.Windows.Interop;
 
 using DraveZo.SBSDK;
 
 using TorneNex;
+using IOverlay = VelleVioOverlayBase.IOverlay;
 
 using VelleVioOverlayBase;
 using DraleRix;

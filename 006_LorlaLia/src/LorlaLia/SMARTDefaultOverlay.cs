@@ -10,7 +10,6 @@ using VellaNia;
 using VellaNia.Model;
 using DraveZo;
 using DraveZo.Extensions;
-using DraveZo.Win32;
 using VelleVioOverlayBase;
 using ObtaDor;
 using RenteMex;
@@ -19,11 +18,11 @@ using RenteMex.View;
 using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Rect = System.Windows.Rect;
-using GlobalHotkey = DraveZo.GlobalHotkey;
 using BoardInfo = DraleRix.BoardInfo;
 using DraveZo.SBSDK;
-using DraleRix.Flyout;
 using TorneNex;
+using IOverlay = VelleVioOverlayBase.IOverlay;
+using InputType = DraveZo.SBSDK.InputType;
 
 namespace LorlaLia
 {
@@ -114,7 +113,7 @@ namespace LorlaLia
         #region Events
 
         public event GroupCompleteIdHandler Group;
-        public event GestureHandler Gesture;
+        public event VellaNia.GestureHandler Gesture;
         public event OverlayClosingHandler Closing;
         public event EventHandler AcetateCreated;
         public event AskExitAppHandler ExitAppAsked;
@@ -877,7 +876,7 @@ namespace LorlaLia
                 }
                 else if (!m_helper.GetSBSDKConnector().IsWindowRegistered(hWnd))
                 {
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWnd, true, SBSDKWindowContactProperties.None);
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWnd, true, SBSDKWindowContactProperties.Default);
                 }
             }
 
@@ -949,7 +948,7 @@ namespace LorlaLia
                 if (m_toolBar != null)
                 {
                     bool bUpdated = false;
-                    m_toolBar.SetWindowPosition(ref bUpdated, true, m_bIsMaximized, false);
+                    m_toolBar.SetWindowPosition(out bUpdated, true, m_bIsMaximized, false);
 
                     // After the animation, the toolbar is placed again and the acetate is shown
                     // for the enabling modes.
@@ -1113,7 +1112,7 @@ namespace LorlaLia
             {
                 if (changeType == ChildWindowStateChangeType.Created)
                 {
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWndChild, true, SBSDKWindowContactProperties.None);
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWndChild, true, SBSDKWindowContactProperties.Default);
                 }
                 else
                 {
@@ -1163,7 +1162,7 @@ namespace LorlaLia
             {
                 // Gesture support forces DisableNativeHoverSupport (see Configure), so hover is
                 // turned off for the app windows whenever gestures are on.
-                SBSDKWindowContactProperties props = (_overlayOptions & OverlayOptions.DisableNativeHoverSupport) > 0 ? SBSDKWindowContactProperties.DisableHover : SBSDKWindowContactProperties.None;
+                SBSDKWindowContactProperties props = (_overlayOptions & OverlayOptions.DisableNativeHoverSupport) > 0 ? SBSDKWindowContactProperties.MouseNever : SBSDKWindowContactProperties.Default;
                 m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, allWindows, true, props);
 
                 m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer,
@@ -1188,7 +1187,7 @@ namespace LorlaLia
             if (m_overlay != null)
             {
                 m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, 
-                    m_overlay.DefaultOverlayHandle.ToInt32(), true, SBSDKWindowContactProperties.DisableHover, SBSDKWindowGestureProperties.FlicksOnly);
+                    m_overlay.DefaultOverlayHandle.ToInt32(), true, SBSDKWindowContactProperties.MouseNever, SBSDKWindowGestureProperties.Default);
             }
         }
 
@@ -1894,7 +1893,7 @@ namespace LorlaLia
             if (menuHWND != IntPtr.Zero)
             {
                 uint ffProcId = 0;
-                NativeInteropMethods.GetWindowThreadProcessId(menuHWND, ref ffProcId);
+                NativeInteropMethods.GetWindowThreadProcessId(menuHWND, out ffProcId);
                 // The Firefox menu counts only if it is visible and belongs to the tracked Firefox
                 // process.
                 if (NativeInteropMethods.IsWindowVisible(menuHWND) && ffProcessId == ffProcId)

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using TorneNex.Plugins;
 using ObtaDor;
 using VelleVioOverlayBase;
 using RenteMex;
@@ -57,7 +56,7 @@ namespace MelvoLio
         }
 
         public VideoOverlay(IOverlayHelper helper, IProcessInfo processInfo, IWindowTracker windowTracker, IMonitor monitorHelper, INativeInterop nativeInterop)
-            :base(helper, processInfo as ProcessInfo, windowTracker)
+            :base(helper, processInfo, windowTracker)
         {
             _monitorHelper = monitorHelper;
             _nativeInterop = nativeInterop;
@@ -135,7 +134,7 @@ namespace MelvoLio
         {
             hWndNotificationBubble = new WindowInteropHelper(_bubble).Handle;
             _bubble.Opacity = 0;
-            WindowPositionsUpdated();
+            WindowPositionsUpdated(false);
             if (m_toolBar != null)
             {
                 System.Windows.Point ToolbarArrowLocation = m_toolBar.GetArrowLocation();
