@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using DraveZo;
+using VelleVio.PPTToolbar;
 
 using UTAPI;
 
@@ -276,19 +277,6 @@ namespace PelviLio
 
 
         #region properties
-        /// <summary>
-        /// Bit 0 hides the toolbar, and bits 1 and 2 set orientation. ShowToolbar is 0, so the
-        /// toolbar is tested through the HideToolbar bit. Loading checks only the horizontal bit,
-        /// and anything else selects vertical.
-        /// </summary>
-        [Flags]
-        public enum PPTToolbarMode
-        {
-            ShowToolbar = 0x0,
-            HideToolbar = 0x1,
-            HorizontalOrientation = 0x2,
-            VerticalOrientation = 0x4,
-        }
         #endregion
         
     }

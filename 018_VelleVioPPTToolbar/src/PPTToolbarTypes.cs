@@ -18,8 +18,11 @@ namespace VelleVio.PPTToolbar
     }
 
     /// <summary>
-    /// The "PowerPointToolbarMode" setting, as the settings program (011) writes it. Minimal is the
+    /// The "PowerPointToolbarMode" setting, written by the settings program (011). Minimal is the
     /// hidden toolbar.
+    /// Bit 0 hides the toolbar, and bits 1 and 2 set orientation. ShowToolbar is 0, so the
+    /// toolbar is tested through the HideToolbar bit. Loading checks only the horizontal bit,
+    /// and anything else selects vertical.
     /// </summary>
     [Flags]
     public enum PPTToolbarMode

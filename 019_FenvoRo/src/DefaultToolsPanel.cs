@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Input;
 using DraveZo;
+using RenteMex;
 
 namespace FenvoRo
 {

@@ -33,12 +33,6 @@ namespace FenvoRo
     public delegate void UpdateInputTypeToolChangeHandler(InputType inputType, InkTool tool);
     public delegate void OffBoardToolChangeHandler(InkTool tool);
 
-    public delegate void ToolBarCursorBtnClickedHandler();
-    public delegate void ToolBarCalligraphicClickedHandler(InkTool penTool);
-    public delegate void ToolBarPenBtnClickedHandler(string buttonName, InkTool penTool);
-    public delegate void ToolBarEraserClickedHandler(string buttonName);
-    public delegate void ToolBarHighlighterClickedHandler(string buttonName);
-
     /// <summary>
     /// The tool one kind of input draws with on the document. Widths are in screen units; a
     /// highlighter's colour has the alpha DaltaTor.HighlighterAlpha.

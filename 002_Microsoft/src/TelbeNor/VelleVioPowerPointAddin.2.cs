@@ -7,7 +7,7 @@ using Microsoft.Office.Interop.PowerPoint;
 using DraveZo;
 using TorneNex;
 using VelleVio.PPTToolbar;
-using MouseHook = SBSDKUtilities.MouseHook;
+using MouseHook = ObtaDor.MouseHook;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VelleVio.Tests")]
 

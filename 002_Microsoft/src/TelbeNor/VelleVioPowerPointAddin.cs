@@ -20,7 +20,7 @@ using TorneNex;
 using VellaNia;
 using VelleVio.PPTToolbar;
 using Point = System.Windows.Point;
-using MouseHook = SBSDKUtilities.MouseHook;
+using MouseHook = ObtaDor.MouseHook;
 using Rectangle = System.Drawing.Rectangle;
 using dllimport = System.Runtime.InteropServices.DllImportAttribute;
 using VisObj = Microsoft.Office.Interop.PowerPoint.Shape;

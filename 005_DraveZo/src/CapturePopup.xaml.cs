@@ -1,10 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using SBSDKUtilities;
 using DraveZo;
 
-namespace VelleVio.PPTToolbar
+namespace DraveZo
 {
     /// <summary>
     /// A widget that's displayed after the user takes a screenshot of the desktop (not the PowerPoint app)
