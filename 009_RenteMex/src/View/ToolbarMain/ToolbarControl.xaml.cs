@@ -758,7 +758,7 @@ namespace RenteMex.View.ToolbarMain
 				// In a corporate install, a finger Selection with that pointer's pen out of the
 				// tray is applied to the Pen input as a lifted brown-mode selection. That updates
 				// the flyout but leaves the menu buttons unchanged.
-				if (SettingsHelper.IsCorporateInstall(null) && ToolManager.GetInstance().PenOutOfTray(pointerId) && tool.Mode == "finger")
+				if (SettingsHelper.IsCorporateInstall(null) && ToolManager.GetInstance().PenOutOfTray(ToolManager.GetInstance().GetBoardIdFromPointerId(pointerId)) && tool.Mode == "finger")
 				{
 					InputType[] inputTypes = new InputType[1]
 					{
