@@ -37,6 +37,7 @@ namespace VelleVio
     internal void StartInstance()
     {
       Thread thread = new Thread(serverThread);
+      thread.IsBackground = true;
       thread.Start();
     }
 

@@ -232,11 +232,11 @@ namespace VelleVio
                 }
 
                 //Register ourselves for contact input action
-                m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktopOverlay.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
+                m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktopOverlay.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.CapturesContacts, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
                 if (m_bIsPrimary)
                 {
-                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktop.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
-                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndShellDefView.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.Default, DraleRix.SBSDKWindowGestureProperties.Default);
+                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndDesktop.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.NoContactFlags, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
+                    m_inkController.SBSDKConnectorInstance.RegisterWindow(_sbsdkConsumer, m_hWndShellDefView.ToInt32(), true, DraleRix.SBSDKWindowContactProperties.NoContactFlags, DraleRix.SBSDKWindowGestureProperties.CapturesTwoFingerGestures);
                 }
             }
             catch (Exception ex)

@@ -213,6 +213,7 @@ namespace VelleVio
         private void startSendingThread()
         {
             var thread = new Thread(new ThreadStart(messageSendLoop));
+            thread.IsBackground = true;
             thread.Start();
         }
 

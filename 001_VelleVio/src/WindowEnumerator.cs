@@ -118,15 +118,15 @@ namespace VelleVio
             {
                 if (VelleVioShuttingDown)
                     return;
-                if (!NativeInteropMethods.IsWindowVisible(hWnd))
-                    continue;
-                uint pid;
-                NativeInteropMethods.GetWindowThreadProcessId(hWnd, out pid);
                 bool accepted;
                 lock (m_acceptedWindows)
                 {
                     accepted = m_acceptedWindows.Contains(hWnd);
                 }
+                if (!accepted && !NativeInteropMethods.IsWindowVisible(hWnd))
+                    continue;
+                uint pid;
+                NativeInteropMethods.GetWindowThreadProcessId(hWnd, out pid);
                 if ((accepted || IsApplicationWindow(hWnd, (int)pid)) && AddToCurrentWindowList != null)
                 {
                     WindowEvaluationState state = new WindowEvaluationState();

@@ -43,8 +43,7 @@ namespace DraleRix
     /// </summary>
     public enum SBSDKWindowGestureProperties
     {
-        Default = 0,
-        PaintThroughUserInteractive = 1,
+        Default = 0, PaintThroughUserInteractive = Default, CapturesTwoFingerGestures = Default, FlicksOnly = Default,
         SendThroughOS = 2,
         SendNone = 4,
         OSSpecificDefault = 5
@@ -56,10 +55,9 @@ namespace DraleRix
     /// </summary>
     public enum SBSDKWindowContactProperties
     {
-        Default = 0,
-        PaintThroughUserInteractive = 1,
-        MouseNever = 2,
-        MouseAlways = 3
+        Default = 0, None = Default, PropertyNone = Default, PaintThroughUserInteractive = Default, CapturesContacts = Default, NoContactFlags = Default,
+        MouseNever = 2, DisableHover = MouseNever,
+        MouseAlways = 3, PropertyIsTouchableWindow = MouseAlways,
     }
 
     /// <summary>

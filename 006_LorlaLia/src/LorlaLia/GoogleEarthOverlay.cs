@@ -138,7 +138,7 @@ namespace LorlaLia
 
             // Windows are registered as touchable only when the overlay is configured as top
             // level.
-            SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.MouseAlways : SBSDKWindowContactProperties.Default;
+            SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
             m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
             m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, secondaryWin.ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
         }
@@ -208,7 +208,7 @@ namespace LorlaLia
                         return;
                     }
 
-                    SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.MouseAlways : SBSDKWindowContactProperties.Default;
+                    SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
                     m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
                     // This registers m_hWndAttached, not the window from the current loop
                     // iteration.

@@ -876,7 +876,7 @@ namespace LorlaLia
                 }
                 else if (!m_helper.GetSBSDKConnector().IsWindowRegistered(hWnd))
                 {
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWnd, true, SBSDKWindowContactProperties.Default);
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWnd, true, SBSDKWindowContactProperties.None);
                 }
             }
 
@@ -1112,7 +1112,7 @@ namespace LorlaLia
             {
                 if (changeType == ChildWindowStateChangeType.Created)
                 {
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWndChild, true, SBSDKWindowContactProperties.Default);
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWndChild, true, SBSDKWindowContactProperties.None);
                 }
                 else
                 {
@@ -1162,7 +1162,7 @@ namespace LorlaLia
             {
                 // Gesture support forces DisableNativeHoverSupport (see Configure), so hover is
                 // turned off for the app windows whenever gestures are on.
-                SBSDKWindowContactProperties props = (_overlayOptions & OverlayOptions.DisableNativeHoverSupport) > 0 ? SBSDKWindowContactProperties.MouseNever : SBSDKWindowContactProperties.Default;
+                SBSDKWindowContactProperties props = (_overlayOptions & OverlayOptions.DisableNativeHoverSupport) > 0 ? SBSDKWindowContactProperties.DisableHover : SBSDKWindowContactProperties.None;
                 m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, allWindows, true, props);
 
                 m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer,
@@ -1187,7 +1187,7 @@ namespace LorlaLia
             if (m_overlay != null)
             {
                 m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, 
-                    m_overlay.DefaultOverlayHandle.ToInt32(), true, SBSDKWindowContactProperties.MouseNever, SBSDKWindowGestureProperties.Default);
+                    m_overlay.DefaultOverlayHandle.ToInt32(), true, SBSDKWindowContactProperties.DisableHover, SBSDKWindowGestureProperties.FlicksOnly);
             }
         }
 
