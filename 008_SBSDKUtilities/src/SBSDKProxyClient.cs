@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -26,6 +27,8 @@ namespace SBSDKUtilities
         private SBSDKProxyCallback m_callback;
         private ISBSDKProxy m_proxy;
         long instanceId;
+        // Every instance AttachHWND created, so Disconnect ends them all.
+        readonly List<long> instanceIds = new List<long>();
         private int WCFContentSize;
 
         public event _ISBSDKBaseClass2_2Events_OnXMLToolChangeEventHandler OnXMLToolChanged;
@@ -83,13 +86,14 @@ namespace SBSDKUtilities
         }
 
         /// <summary>
-        /// Ends the last instance attached and closes the channel; a dead channel is aborted.
+        /// Ends every instance attached and closes the channel; a dead channel is aborted.
         /// </summary>
         public void Disconnect()
         {
             try
             {
-                m_proxy.Disconnect(instanceId);
+                foreach (long id in instanceIds)
+                    m_proxy.Disconnect(id);
                 m_pipeFactory.Close();
             }
             catch (Exception ex)
@@ -106,6 +110,7 @@ namespace SBSDKUtilities
                 // A new service instance is created per call, keyed by this process id, and its id
                 // is kept for later SetSBSDKTool calls; failures are only logged.
                 instanceId = m_proxy.CreateSBSDKInstance(Process.GetCurrentProcess().Id, _opts);
+                instanceIds.Add(instanceId);
                 if (!m_proxy.RegisterHWND(instanceId, Handle, windowOpts))
                 {
                     Logger.Log(LogLevel.Error, "SBSDKProxy:AttachHWND", "Failed to register window", new object[0]);

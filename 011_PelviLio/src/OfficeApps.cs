@@ -4,7 +4,7 @@ using System.Windows.Media.TextFormatting;
 using Microsoft.Win32;
 using DraveZo;
 
-namespace PrinoVia
+namespace PelviLio
 {
     /// <summary>
     /// The office applications that the office integration settings refer to.

@@ -411,6 +411,12 @@ namespace FenvoRo
             _writer.Begin(page);		// begin writing to this page
             _builder.Reset();	// reset the Path
 
+            // calculate the modification of the transformation matrix based on rotation and mirror:
+            pdftron.Common.Matrix2D defaultMatrix = page.GetDefaultMatrix();
+            // Matrix2D's a, b, c, d, h, v map onto WPF's M11, M12, M21, M22, OffsetX, OffsetY. An
+            // identity matrix leaves points untouched.
+            System.Windows.Media.Matrix matrix = new System.Windows.Media.Matrix(defaultMatrix.m_a, defaultMatrix.m_b, defaultMatrix.m_c, defaultMatrix.m_d, defaultMatrix.m_h, defaultMatrix.m_v);
+
             double x;
             double y;
             for (int j = 0; j < _all_strokes.Count; ++j)
@@ -423,9 +429,15 @@ namespace FenvoRo
                 _builder.PathBegin();
                 for (int i = 0; i < count; ++i)
                 {
-                    // Page points are in the page's user space (ConvScreenPtToPagePt), the space of
-                    // its content, whatever the page's rotation and crop box.
-                    Point point = stroke.PagePoints[i];
+                    Point point;
+                    point = stroke.PagePoints[i];
+
+                    // transform the coordinates based on rotation and mirror:
+                    if (!matrix.IsIdentity)
+                    {
+                        point = matrix.Transform(stroke.PagePoints[i]);
+                    }
+
                     x = point.X;
                     y = point.Y;
                     // A one-point stroke produces a path with only a MoveTo.

@@ -99,16 +99,26 @@ namespace pdftron.PDF
     {
         PdfPage _page;
         StringBuilder _content;
+        string _toUserSpace;
 
         internal static string Num(params double[] values)
         {
             return string.Join(" ", values.Select(v => v.ToString("0.####", CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>
+        /// Elements are written in the page's coordinates (relative to its lower-left corner after
+        /// rotation and crop, as the engine's Begin(page) does): the inverse of the page's default
+        /// matrix takes them back to the content's user space.
+        /// </summary>
         public void Begin(Page page)
         {
             _page = page.PdfPage;
             _content = new StringBuilder();
+            Matrix2D m = page.GetDefaultMatrix();
+            double det = m.m_a * m.m_d - m.m_b * m.m_c;
+            _toUserSpace = Num(m.m_d / det, -m.m_b / det, -m.m_c / det, m.m_a / det,
+                (m.m_c * m.m_v - m.m_d * m.m_h) / det, (m.m_b * m.m_h - m.m_a * m.m_v) / det);
         }
 
         public void WriteElement(Element element) { Write(element, false); }
@@ -154,6 +164,7 @@ namespace pdftron.PDF
         {
             if (_content.Length > 0)
             {
+                _content.Insert(0, "q " + _toUserSpace + " cm\n").Append("Q\n");
                 if (_page.Contents.Elements.Count > 0)
                 {
                     _page.Contents.PrependContent().CreateStream(Encoding.ASCII.GetBytes("q\n"));

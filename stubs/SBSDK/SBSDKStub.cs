@@ -157,7 +157,7 @@ namespace SBSDKComWrapperLib
         public int SBSDKGetConnectedBoardCount() { return SBSDKDevice.Boards.Count(b => b.Status == _SBCSDK_BOARD_STATUS.SBC_BOARD_OPEN); }
         public int SBSDKGetBoardCount() { return SBSDKDevice.Boards.Count; }
         public _SBCSDK_BOARD_STATUS SBSDKGetBoardStatus(int iBoardNumber) { return SBSDKDevice.Status(iBoardNumber); }
-        public bool SBSDKIsConnected() { return true; }
+        public bool SBSDKIsConnected() { return SBSDKDevice.Boards.Count > 0; }
         public int SBSDKGetMyAppId() { return appId; }
 
         public int SBSDKGetBoardNumberFromPointerID(int iPointerID) { return SBSDKDevice.BoardOfPointer(iPointerID); }

@@ -2407,11 +2407,11 @@ namespace TelbeNor
 					}
 					if (s.Highlighter)
 					{
-						sh?.Tags.Add("highlighter", "true");
+						sh.Tags.Add("highlighter", "true");
 					}
 					else
 					{
-						sh?.Tags.Add("highlighter", "false");
+						sh.Tags.Add("highlighter", "false");
 					}
 
 					previousGroupId = s.GroupId;

@@ -20,6 +20,8 @@ namespace ViewerSBSDKUtilities
 		private ISBSDKBaseClass2_3 sbSDK;
 		private _ISBSDKBaseClass2_3Events_Event sbSDKEvents;
 		private int m_hWndAttach;
+		private int m_hWndMain;
+		private int sbSDKMessageID;
 
 		/// <summary>
 		/// Contacts are taken on hWndAttach, or on the main window when hWndAttach is zero.
@@ -27,6 +29,7 @@ namespace ViewerSBSDKUtilities
 		public SBSDKConnector(IntPtr hWndMain, IntPtr hWndAttach)
 		{
 			m_hWndAttach = (hWndAttach == IntPtr.Zero ? hWndMain : hWndAttach).ToInt32();
+			m_hWndMain = hWndMain.ToInt32();
 			sbSDK = new SBSDKBaseClass2();
 			sbSDKEvents = (_ISBSDKBaseClass2_3Events_Event)sbSDK;
 		}
@@ -36,18 +39,53 @@ namespace ViewerSBSDKUtilities
 			sbSDKEvents.OnMultiPointContact += sbSDKEvents_OnMultiPointContact;
 			sbSDKEvents.OnXMLToolChange += sbSDKEvents_OnXMLToolChange;
 			sbSDKEvents.OnBoardStatusChange += sbSDKEvents_OnBoardStatusChange;
-			sbSDK.SBSDKAttach(m_hWndAttach, false);
+			// The SDK posts its registered message to the main window when data waits; the main
+			// window's hook then has it processed, which raises the events.
+			try
+			{
+				sbSDKMessageID = NativeInteropMethods.RegisterWindowMessageA("SBSDK_NEW_MESSAGE");
+			}
+			catch (DllNotFoundException)
+			{
+				/* No user32 (not Windows): the SDK raises its events without the message. */
+			}
+			catch (EntryPointNotFoundException)
+			{
+			}
+			if (sbSDKMessageID != 0)
+			{
+				HookupWndProc(new IntPtr(m_hWndMain));
+			}
+			sbSDK.SBSDKAttachWithMsgWnd(m_hWndAttach, false, m_hWndMain);
+		}
+
+		private void HookupWndProc(IntPtr hWnd)
+		{
+			System.Windows.Interop.HwndSource source = System.Windows.Interop.HwndSource.FromHwnd(hWnd);
+			if (source != null)
+			{
+				source.AddHook(WndProc);
+			}
+		}
+
+		private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+		{
+			if (msg == sbSDKMessageID)
+			{
+				sbSDK.SBSDKProcessData();
+			}
+			return IntPtr.Zero;
 		}
 
 		/// <summary>
-		/// Contacts and tool changes come through the SDK, with no mouse events from the board on
-		/// the attached window; the boards' current tools are asked for once.
+		/// Contacts and tool changes come through the SDK, with the board's mouse events sent
+		/// conditionally as DraleRix does; the boards' current tools are asked for once.
 		/// </summary>
 		public void SetSBSDKAttributes()
 		{
 			sbSDK.SBSDKSendMultiPointContacts(true);
 			sbSDK.SBSDKSetSendXMLToolChanges(true);
-			sbSDK.SBSDKSetSendMouseEvents(m_hWndAttach, _SBCSDK_MOUSE_EVENT_FLAG.SBCSDK_MOUSE_EVENTS_OS_SENDS_NEVER, -1);
+			sbSDK.SBSDKSetSendMouseEvents(m_hWndAttach, _SBCSDK_MOUSE_EVENT_FLAG.SBCSDK_MOUSE_EVENTS_OS_SENDS_CONDITIONALLY, -1);
 			sbSDK.SBSDKSendToolChangesForAllBoards(_SBCSDK_TOOL_DETAIL.SBCSDK_TOOL_DETAIL_ALLPROPERTIES);
 		}
 
