@@ -108,8 +108,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             List<int> boardIds = this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
             if (this.ToolChanger != null)
             {
@@ -141,8 +141,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             List<int> boardIds = this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
 
             Color penColorAdjusted = penTool.PenColor;
@@ -224,8 +224,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             List<int> boardIds = this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
 
             // An unrecognised highlighter button falls through with Black, and its colour maps to
@@ -283,8 +283,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             List<int> boardIds = this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
 
             // An unknown eraser button name leaves the large eraser selected.
@@ -345,8 +345,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
 
             int penWidthSBSDK = penTool.PenWidth;
@@ -399,8 +399,8 @@ namespace RenteMex
         {
             int boardNum = 0;
             List<int> boardIds = this.GetAttachedBoardList(m_toolbarControl.AttachedWindowRect);
-            SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
-            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out boardNum);
+            SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
+            var inputType = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref boardNum);
             var isMouseInput = (inputType == InputType.Mouse);
 
             Color penColor = penTool.PenColor;

@@ -106,9 +106,17 @@ namespace VellaNia
             get { return _overlayMode != OverlayMode.Disabled && _overlayMode != OverlayMode.BackgroundOnly && !TemporarilyHide && !TransparentNB; }
         }
 
+        /// <summary>
+        /// The overlay may have asked to show the window before telling it the new mode: a mode
+        /// that lets it show brings it back.
+        /// </summary>
         public void SetOverlayMode(OverlayMode mode)
         {
             _overlayMode = mode;
+            if (IsLoaded && ShouldShow && !IsVisible)
+            {
+                Show();
+            }
         }
 
         public void Configure(OverlayOptions opts)

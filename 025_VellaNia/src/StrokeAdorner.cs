@@ -768,7 +768,7 @@ namespace VellaNia
             // The contact type lookup fills last_touch_off, which is not used here. An unknown
             // input type gives "Undefined".
             int last_touch_off = 0;
-            DraveZo.SBSDK.InputType last_input = SBSDKContactTypeHelper.GetInstance().GetLastContactType(out last_touch_off);
+            DraveZo.SBSDK.InputType last_input = SBSDKContactTypeHelper.GetInstance().GetLastContactType(ref last_touch_off);
 
             string ContactMode = "Undefined";
             if (last_input == DraveZo.SBSDK.InputType.SBSDK_INPUT_TYPE_MOUSE) ContactMode = "Mouse";

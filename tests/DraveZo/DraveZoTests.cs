@@ -64,22 +64,22 @@ namespace VelleVio.Tests
         {
             FakeSharedMemory memory = new FakeSharedMemory();
             SBSDKContactTypeHelper helper = SBSDKContactTypeHelper.GetInstance(memory);
-            int pointerId;
+            int pointerId = 0;
 
             memory.Info = new LastMouseEventInfo { m_pointerID = 7, m_inputType = (int)InputType.Finger, m_timestamp = (uint)Environment.TickCount };
-            Assert.Equal(InputType.Finger, helper.GetLastContactType(out pointerId));
+            Assert.Equal(InputType.Finger, helper.GetLastContactType(ref pointerId));
             Assert.Equal(7, pointerId);
 
             // An unknown source counts as a pen.
             memory.Info.m_inputType = (int)InputType.Undefined;
             memory.Info.m_timestamp = (uint)Environment.TickCount;
-            Assert.Equal(InputType.Pen, helper.GetLastContactType(out pointerId));
+            Assert.Equal(InputType.Pen, helper.GetLastContactType(ref pointerId));
 
             // A stale event means the mouse, and so does a service that has stopped.
             memory.Info.m_timestamp = (uint)Environment.TickCount - 1000;
-            Assert.Equal(InputType.Mouse, helper.GetLastContactType(out pointerId));
+            Assert.Equal(InputType.Mouse, helper.GetLastContactType(ref pointerId));
             memory.Info.m_timestamp = (uint)Environment.TickCount - 20000;
-            Assert.Equal(InputType.Mouse, helper.GetLastContactType(out pointerId));
+            Assert.Equal(InputType.Mouse, helper.GetLastContactType(ref pointerId));
         }
     }
 }

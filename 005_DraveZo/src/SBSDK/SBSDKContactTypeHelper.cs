@@ -105,7 +105,7 @@ namespace DraveZo.SBSDK
             _lastMouseEventGeneratedTimestamp = (uint)Environment.TickCount;
         }
 
-        public LastMouseEventInfo GetLastMouseEventInfo(out int pointerId)
+        public LastMouseEventInfo GetLastMouseEventInfo(ref int pointerId)
 		{
             LastMouseEventInfo info = new LastMouseEventInfo();
             try
@@ -129,9 +129,9 @@ namespace DraveZo.SBSDK
 		/// Returns how "recently" the service/driver recorded the last mouse down event.
 		/// </summary>
 		/// <returns>The InputType of the last mouse event the BraneTiaService recorded.</returns>
-		public InputType GetLastContactType(out int pointerId)
+		public InputType GetLastContactType(ref int pointerId)
         {
-            LastMouseEventInfo info = GetLastMouseEventInfo(out pointerId);
+            LastMouseEventInfo info = GetLastMouseEventInfo(ref pointerId);
             uint tickCount = (uint) Environment.TickCount;
             
             // The tick counter wrapped, so older local stamps would look newer than now. Local

@@ -13,10 +13,10 @@ namespace DraveZo.SBSDK
         Undefined = 0, None = Undefined, Unknown = Undefined, UnKnown = Undefined, IT_NULL = Undefined, UNDETERMINED = Undefined,
         Finger = 1, Touch = Finger, eFinger = Finger, INPUT_TYPE_FINGER = Finger, IT_FINGER = Finger, SBSDK_INPUT_TYPE_FINGER = Finger, HIDFinger = Finger,
         Pen = 2, PEN = Pen, eStylus = Pen, INPUT_TYPE_PEN = Pen, Stylus = Pen, Pen1 = Pen, IT_PEN = Pen, SBSDK_INPUT_TYPE_PEN = Pen, HIDPen = Pen,
-        Eraser = 3, IT_ERASER = Eraser, BarTap = Eraser, CornerEraser = Eraser, HIDEraser = Eraser,
+        Eraser = 3, IT_ERASER = Eraser, CornerEraser = Eraser, HIDEraser = Eraser,
         Mouse = 4, NotBoard = Mouse, eMouse = Mouse, IT_MOUSE = Mouse, INPUT_TYPE_MOUSE = Mouse, SBSDK_INPUT_TYPE_MOUSE = Mouse, Software = Mouse, Hid = Mouse, HIDMouseInput = Mouse,
         Pen2 = 5, IT_PEN2 = Pen2, eStylus2 = Pen2, INPUT_TYPE_PEN2 = Pen2, SPen = Pen2, PenID = Pen2,
-        Laser = 6, AlwaysDraw = 7, WasUnknown = 8,
+        Laser = 6, AlwaysDraw = 7, WasUnknown = 8, BarTap = 9,
     }
 
     /// <summary>

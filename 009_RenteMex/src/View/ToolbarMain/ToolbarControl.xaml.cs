@@ -597,7 +597,7 @@ namespace RenteMex.View.ToolbarMain
 		{
 			// Eraser contacts on the toolbar never open the menu.
 			int pointerId = 0;
-			InputType lastContactType = SBSDKContactTypeHelper.GetInstance(null).GetLastContactType(out pointerId);
+			InputType lastContactType = SBSDKContactTypeHelper.GetInstance(null).GetLastContactType(ref pointerId);
 			if (lastContactType == InputType.Eraser)
 			{
 				return;
@@ -754,7 +754,7 @@ namespace RenteMex.View.ToolbarMain
 			{
 			case ToolType.Selection:
 				int pointerId = 0;
-				SBSDKContactTypeHelper.GetInstance(null).GetLastMouseEventInfo(out pointerId);
+				SBSDKContactTypeHelper.GetInstance(null).GetLastMouseEventInfo(ref pointerId);
 				// In a corporate install, a finger Selection with that pointer's pen out of the
 				// tray is applied to the Pen input as a lifted brown-mode selection. That updates
 				// the flyout but leaves the menu buttons unchanged.
