@@ -253,7 +253,7 @@ namespace TelbeNor
                 InjectAnnotation(this, line, slideIndex);
         }
 
-        private void EraseAtPoint(System.Windows.Point ptClient)
+        internal void EraseAtPoint(System.Windows.Point ptClient)
         {
             if (_eraseHandler != null)
                 _eraseHandler(this, ptClient);

@@ -10,7 +10,9 @@ namespace TelbeNor
         /// <summary>
         /// Board contacts on the show and on the acetate (screen points), handled on the PPT thread.
         /// Each goes on to the acetate in the window's client coordinates; the acetate draws with
-        /// the pointer's tool and reports taps and swipes as gestures. Other states are dropped.
+        /// the pointer's tool and reports taps and swipes as gestures (which the add-in takes as
+        /// touches and page changes). An eraser also erases the ink already put on the slide.
+        /// Other states are dropped.
         /// </summary>
         private void helper_Contact(int hWnd, ContactType iState, int lTimeStamp, int iId, float fX, float fY, float fVelocityX, float fVelocityY, float fWidth, float fHeight, float fPCAAngle, float fIntensity, float fPCAWidth, float fPCAHeight)
         {
@@ -18,7 +20,7 @@ namespace TelbeNor
             if (iState == ContactType.SBCSDK_CONTACT_DOWN)
                 handler = helper_ContactDown;
             else if (iState == ContactType.SBCSDK_CONTACT_MOVE)
-                handler = _acetate.EventConsumer.OnContactMove;
+                handler = helper_ContactMove;
             else if (iState == ContactType.SBCSDK_CONTACT_UP)
                 handler = _acetate.EventConsumer.OnContactUp;
 
@@ -38,7 +40,23 @@ namespace TelbeNor
                 _state.Handler_ActivateSlideShow();
                 _state.Handler_CheckSlideTransition();
             }
+            EraseUnderEraser(contactId, pt);
             _acetate.EventConsumer.OnContactDown(hWnd, contactId, pt);
+        }
+
+        private void helper_ContactMove(int hWnd, int contactId, Point pt)
+        {
+            EraseUnderEraser(contactId, pt);
+            _acetate.EventConsumer.OnContactMove(hWnd, contactId, pt);
+        }
+
+        private void EraseUnderEraser(int contactId, Point pt)
+        {
+            DraveZo.InkTool tool = _toolSource.GetToolForPointerId(contactId);
+            if (_state != null && tool != null && tool.ToolType == DraveZo.ToolType.Eraser)
+            {
+                _state.EraseAtPoint(pt);
+            }
         }
     }
 }
