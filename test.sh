@@ -8,4 +8,4 @@ cd bin
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="$(mktemp -d)"
 export HOME="$MONO_REGISTRY_PATH"
-xvfb-run -a mono xunit/xunit.console.exe VelleVio.Tests.dll -noshadow "$@"
+timeout 1200 xvfb-run -a mono xunit/xunit.console.exe VelleVio.Tests.dll -noshadow "$@"
