@@ -407,29 +407,7 @@ namespace DraveZo
 		public static SBSDK.InputType GetInputTypeFromToolchange(string toolChangeXML)
 		{
 			SBSDK.InputType inputType = SBSDK.InputType.Unknown;
-			string inputTypeString = string.Empty;
-
-			if (string.IsNullOrEmpty(toolChangeXML))
-			{
-				return inputType;
-			}
-
-			XmlDocument xmlDoc = new XmlDocument();
-			xmlDoc.LoadXml("<SMARTToolChange></SMARTToolChange>");
-			XmlDocumentFragment docFrag = xmlDoc.CreateDocumentFragment();
-			docFrag.InnerXml = toolChangeXML;
-			xmlDoc.DocumentElement.AppendChild(docFrag);
-
-			XmlNode metaNode = xmlDoc.SelectSingleNode("/SMARTToolChange/meta");
-			if (metaNode != null)
-			{
-				XmlAttributeCollection attribs = (XmlAttributeCollection)metaNode.Attributes;
-				XmlAttribute attr = (XmlAttribute)attribs.GetNamedItem("input_type");
-				if (attr != null)
-				{
-					inputTypeString = attr.Value;
-				}
-			}
+			string inputTypeString = GetMetaInputType(toolChangeXML);
 
 			// Matching is case-insensitive. "mouse" maps to NotBoard, and unknown or missing
 			// values stay Unknown.
@@ -487,14 +465,20 @@ namespace DraveZo
 		/// </summary>
 		public static PenSize GetInkToolPenWidthFromSB(int width)
 		{
-			for (int i = 0; i < SBPenWidths.Length - 1; i++)
+			return (PenSize)SizeIndex(SBPenWidths, width);
+		}
+
+		/// <summary>
+		/// The index of the first width at least the given one; the last index when all are below.
+		/// </summary>
+		private static int SizeIndex(int[] widths, int width)
+		{
+			int i = 0;
+			while (i < widths.Length - 1 && width > widths[i])
 			{
-				if (width <= SBPenWidths[i])
-				{
-					return (PenSize)i;
-				}
+				i++;
 			}
-			return PenSize.Thicker;
+			return i;
 		}
 
 		public static int GetSliderValueFromSB(int width)
@@ -517,14 +501,7 @@ namespace DraveZo
 
 		public static InkTool.InkEraserSize GetInkToolEraserSizeFromSB(this int width)
 		{
-			for (int i = 0; i < SBEraserWidths.Length - 1; i++)
-			{
-				if (width <= SBEraserWidths[i])
-				{
-					return (InkTool.InkEraserSize)i;
-				}
-			}
-			return InkTool.InkEraserSize.Large;
+			return (InkTool.InkEraserSize)SizeIndex(SBEraserWidths, width);
 		}
 
 		public static Color GetInkToolColorFromPenColor(this PenColor penColor)
