@@ -442,6 +442,10 @@ namespace RenteMex.View.ToolbarMain
 			VelleVioExtensions.AddSkinnedResource(this, "RenteMex", "VelleVio", shouldSkin: false);
 			lastMouseTool.SetSelectionTool();
 			InitializeComponent();
+			// A click on a flyout indicator is logged and opens its tool tip.
+			flyout.PenFlyoutControl.MouseLeftButtonUp += penToolTypeBtn_Click;
+			flyout.MouseFlyoutControl.MouseLeftButtonUp += mouseToolTypeBtn_Click;
+			flyout.FingerFlyoutControl.MouseLeftButtonUp += fingerToolTypeBtn_Click;
 			// Only an int value of 1 turns mini mode on. A missing or non-int value leaves the
 			// default.
 			object settingValue = DraveZo.Settings.GetSettingValue(null, "MiniToolbar");
