@@ -15,12 +15,7 @@ namespace Microsoft.Ink
 
     public enum RecognitionStatus { NoError = 0, NoDefaultRecognizer = 1 }
 
-    public class Stroke
-    {
-        private Point[] _points;
-        internal Stroke(Point[] points) { _points = (Point[])points.Clone(); }
-        public Point[] GetPoints() { return (Point[])_points.Clone(); }
-    }
+    public class Stroke { }
 
     public class Strokes : List<Stroke> { }
 
@@ -33,11 +28,10 @@ namespace Microsoft.Ink
         public Strokes Strokes { get; } = new Strokes();
 
         public void Load(byte[] data) { _data = (byte[])data.Clone(); }
-        public byte[] Save() { return (byte[])_data.Clone(); }
 
         public Stroke CreateStroke(Point[] points)
         {
-            Stroke stroke = new Stroke(points);
+            Stroke stroke = new Stroke();
             Strokes.Add(stroke);
             return stroke;
         }

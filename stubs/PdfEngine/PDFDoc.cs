@@ -36,7 +36,7 @@ namespace pdftron.PDF
             try
             {
                 _bytes = read();
-                Open(a => a.Abort = true);
+                Open();
             }
             catch (Exception e)
             {
@@ -45,14 +45,21 @@ namespace pdftron.PDF
         }
 
         /// <summary>
-        /// Reads _bytes. PDFsharp modifies a protected document only with its owner password, so one opened
-        /// with the user password has its pages imported into a new document, saved again with that password.
+        /// Reads _bytes, asking for no password.
         /// </summary>
-        void Open(PdfPasswordProvider ask)
+        void Open()
         {
             _pdf = PdfReader.Open(new MemoryStream(_bytes), PdfDocumentOpenMode.Modify, a => a.Abort = true);
-            if (_pdf != null)
-                return;
+            if (_pdf == null)
+                Import(a => a.Abort = true);
+        }
+
+        /// <summary>
+        /// PDFsharp modifies a protected document only with its owner password, so one opened with the
+        /// user password has its pages imported into a new document, saved again with that password.
+        /// </summary>
+        void Import(PdfPasswordProvider ask)
+        {
             PdfDocument src = PdfReader.Open(new MemoryStream(_bytes), _password, PdfDocumentOpenMode.Import, ask);
             if (src == null)
                 return;
@@ -82,7 +89,7 @@ namespace pdftron.PDF
             int.TryParse(Regex.Match(dict, @"/V\s+(\d+)").Groups[1].Value, out v);
 
             SecurityHandler handler = null;
-            Open(a =>
+            Import(a =>
             {
                 if (handler == null)
                     handler = SecurityManagerSingleton.Instance().Create(filter, length == 0 ? 40 : length, v);
@@ -123,7 +130,7 @@ namespace pdftron.PDF
             var ms = new MemoryStream();
             Pdf.Save(ms, false);
             _bytes = ms.ToArray();
-            Open(a => a.Abort = true);
+            Open();
             return _bytes;
         }
 

@@ -6,7 +6,6 @@ using OfficeStubs;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public delegate void AppEvents_NewWorkbookEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookBeforeCloseEventHandler(Workbook Wb, ref bool Cancel);
     public delegate void AppEvents_WindowActivateEventHandler(Workbook Wb, Window Wn);
 
@@ -20,7 +19,6 @@ namespace Microsoft.Office.Interop.Excel
         public readonly Windows Windows = new Windows();
         public Window ActiveWindow;
 
-        public event AppEvents_NewWorkbookEventHandler NewWorkbook;
         public event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
         public event AppEvents_WindowActivateEventHandler WindowActivate;
 
@@ -33,7 +31,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             Workbooks.Items.Add(wb);
             Windows.Items.Add(wb.Windows[1]);
-            NewWorkbook?.Invoke(wb);
             wb.Windows[1].Activate();
         }
 
@@ -64,7 +61,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbook Add()
         {
-            var wb = new Workbook(application, "Book" + (Count + 1));
+            var wb = new Workbook(application);
             application.Opened(wb);
             return wb;
         }
@@ -74,13 +71,11 @@ namespace Microsoft.Office.Interop.Excel
     {
         public readonly Application Application;
         public readonly Windows Windows = new Windows();
-        public readonly string Name;
 
-        internal Workbook(Application application, string name)
+        internal Workbook(Application application)
         {
             Application = application;
-            Name = name;
-            Windows.Items.Add(new Window { Workbook = this, Caption = name });
+            Windows.Items.Add(new Window { Workbook = this });
         }
 
         public void Close() { Application.Closing(this); }
@@ -91,7 +86,6 @@ namespace Microsoft.Office.Interop.Excel
     public class Window
     {
         public int Hwnd = ++Application.lastHwnd;
-        public string Caption;
         internal Workbook Workbook;
 
         public void Activate() { Workbook.Application.Activated(this); }

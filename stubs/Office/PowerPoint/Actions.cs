@@ -39,12 +39,9 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public class SoundEffectClass : SoundEffect
     {
-        /// <summary>How many times the sound was played.</summary>
-        public int Played;
-
         public PpSoundEffectType Type { get; set; }
 
-        public void Play() { Played++; }
+        public void Play() { }
     }
 
     public class AnimationSettingsClass : AnimationSettings

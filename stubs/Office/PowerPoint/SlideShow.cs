@@ -30,7 +30,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         private readonly SlideShowWindowClass window;
 
         /// <summary>Index (from 1) of the slide shown, and the clicks played on it.</summary>
-        public int CurrentIndex = 1, ClickIndex;
+        private int CurrentIndex = 1, ClickIndex;
 
         public PpSlideShowPointerType PointerType { get; set; } = PpSlideShowPointerType.ppSlideShowPointerAutoArrow;
         public PpSlideShowState State { get; set; } = PpSlideShowState.ppSlideShowRunning;

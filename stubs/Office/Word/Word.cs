@@ -6,7 +6,6 @@ using OfficeStubs;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public delegate void ApplicationEvents4_NewDocumentEventHandler(Document Doc);
     public delegate void ApplicationEvents4_DocumentBeforeCloseEventHandler(Document Doc, ref bool Cancel);
     public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
 
@@ -20,7 +19,6 @@ namespace Microsoft.Office.Interop.Word
         public readonly Windows Windows = new Windows();
         public Window ActiveWindow;
 
-        public event ApplicationEvents4_NewDocumentEventHandler NewDocument;
         public event ApplicationEvents4_DocumentBeforeCloseEventHandler DocumentBeforeClose;
         public event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
 
@@ -33,7 +31,6 @@ namespace Microsoft.Office.Interop.Word
         {
             Documents.Items.Add(doc);
             Windows.Items.Add(doc.ActiveWindow);
-            NewDocument?.Invoke(doc);
             doc.ActiveWindow.Activate();
         }
 
@@ -64,7 +61,7 @@ namespace Microsoft.Office.Interop.Word
 
         public Document Add()
         {
-            var doc = new Document(application, "Document" + (Count + 1));
+            var doc = new Document(application);
             application.Opened(doc);
             return doc;
         }
@@ -74,13 +71,11 @@ namespace Microsoft.Office.Interop.Word
     {
         public readonly Application Application;
         public readonly Window ActiveWindow;
-        public readonly string Name;
 
-        internal Document(Application application, string name)
+        internal Document(Application application)
         {
             Application = application;
-            Name = name;
-            ActiveWindow = new Window { Document = this, Caption = name };
+            ActiveWindow = new Window { Document = this };
         }
 
         public void Close() { Application.Closing(this); }
@@ -91,7 +86,6 @@ namespace Microsoft.Office.Interop.Word
     public class Window
     {
         public int Hwnd = ++Application.lastHwnd;
-        public string Caption;
         public Document Document;
 
         public void Activate() { Document.Application.Activated(this); }
