@@ -18,7 +18,7 @@ namespace SBSDKUtilities
             Activation,
             ReadOnly,
             Final,
-            Presentation, PRESENTATION_IN_BACKGROUND_WITH_FINAL_SET = Presentation,
+            Presentation,
             NoMicrosoftInk,
             Other
         };

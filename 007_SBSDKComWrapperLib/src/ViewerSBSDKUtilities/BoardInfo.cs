@@ -6,26 +6,19 @@ using SBSDKComWrapperLib;
 namespace ViewerSBSDKUtilities
 {
 	/// <summary>
-	/// Singleton of the attached boards (display rectangle, model, multi-touch mode), read from the
-	/// SDK when first asked for and again on each board status change. Boards are numbered from 1
+	/// Singleton of the attached boards' display rectangles, read from the SDK when first asked for and again on each board status change. Boards are numbered from 1
 	/// to the board count.
 	/// </summary>
 	public class BoardInfo
 	{
 		private static BoardInfo _instance;
 
-		private ISBSDKBaseClass2_3 sbSDK;
 		private ISBSDKBaseClassEx sbSDKEx;
 		private Dictionary<int, Rectangle> m_boardRects = new Dictionary<int, Rectangle>();
-		private Dictionary<int, byte> m_boardModels = new Dictionary<int, byte>();
-		private Dictionary<int, bool> m_multiTouch = new Dictionary<int, bool>();
 
 		private BoardInfo()
 		{
-			sbSDK = new SBSDKBaseClass2();
 			sbSDKEx = new SBSDKBaseClassEx();
-			// The SDK answers SBSDKGetMultiPointerMode with this event.
-			((_ISBSDKBaseClass2_3Events_Event)sbSDK).OnDViTMultiPointerMode += (board, bOn) => m_multiTouch[board] = bOn;
 			helper_BoardStatusChanged();
 		}
 
@@ -43,7 +36,6 @@ namespace ViewerSBSDKUtilities
 			lock (m_boardRects)
 			{
 				m_boardRects.Clear();
-				m_boardModels.Clear();
 				for (int i = sbSDKEx.SBSDKGetBoardCount(); i > 0; i--)
 				{
 					if (sbSDKEx.SBSDKGetBoardStatus(i) == _SBCSDK_BOARD_STATUS.SBC_BOARD_OPEN)
@@ -51,8 +43,6 @@ namespace ViewerSBSDKUtilities
 						int top, left, bottom, right;
 						sbSDKEx.SBSDKGetBoardDisplayRectangle(i, out top, out left, out bottom, out right);
 						m_boardRects[i] = new Rectangle(left, top, right - left, bottom - top);
-						m_boardModels[i] = sbSDK.SBSDKGetBoardModelNumber(i);
-						sbSDK.SBSDKGetMultiPointerMode(i);
 					}
 				}
 			}
@@ -81,23 +71,6 @@ namespace ViewerSBSDKUtilities
 				}
 			}
 			return windowBoards;
-		}
-
-		/// <summary>
-		/// Boards that only work as HID devices: the UF55/UF65 (0xB1, 0xB0) and ED IFP (0xAD)
-		/// models, and the SBID400 (0x67), Seville (0x9F) and NW2700 (0xA2) while multi-touch is off.
-		/// </summary>
-		public bool IsHIDModeOnly(int boardNum)
-		{
-			byte model;
-			if (!m_boardModels.TryGetValue(boardNum, out model))
-			{
-				return false;
-			}
-			bool multiTouch;
-			m_multiTouch.TryGetValue(boardNum, out multiTouch);
-			return model == 0xAD || model == 0xB1 || model == 0xB0
-				|| ((model == 0x67 || model == 0x9F || model == 0xA2) && !multiTouch);
 		}
 	}
 }
