@@ -654,13 +654,9 @@ namespace DraleRix
             }
         }
 
-        /// <summary>
-        /// The board's pen-tray state as UpdatePenState last read it through a pointer of that board.
-        /// </summary>
         public bool PenOutOfTray(int boardNum)
         {
-            BoardToolState boardState;
-            return m_boardState.TryGetValue(boardNum, out boardState) && boardState.HasPenUp;
+            return _sbsdkInstance.IsPenUp(boardNum);
         }
 
         public uint GetPenTrayState(int pointerID)
