@@ -53,11 +53,11 @@ namespace DraveZo
             {
                 const int VER_NT_WORKSTATION = 1;
 
-                OSVERSIONINFOEX osVersionInfo = new OSVERSIONINFOEX();
+                NativeInteropMethods.OSVERSIONINFOEX osVersionInfo = new NativeInteropMethods.OSVERSIONINFOEX();
                 // The size field must be set to the struct's marshalled size before the call, or
                 // GetVersionEx rejects the buffer.
-                osVersionInfo.dwOSVersionInfoSize = Marshal.SizeOf(typeof(OSVERSIONINFOEX));
-                if (GetVersionEx(ref osVersionInfo))
+                osVersionInfo.dwOSVersionInfoSize = Marshal.SizeOf(typeof(NativeInteropMethods.OSVERSIONINFOEX));
+                if (NativeInteropMethods.GetVersionEx(ref osVersionInfo))
                 {
                     _isXP = os.Version.Major == 5 &&
                                 os.Version.Minor == 2 &&
@@ -106,30 +106,6 @@ namespace DraveZo
                 result = (((int)enableLUA) != 0);
             }
             return result;
-        }
-        [DllImport("kernel32.dll")]
-        private static extern bool GetVersionEx(ref OSVERSIONINFOEX osVersionInfo);
-
-
-        /// <summary>
-        /// Field order and sizes follow the Win32 OSVERSIONINFOEX layout; reordering them breaks
-        /// the marshalling. The single-byte fields match wProductType and wReserved in the native
-        /// struct.
-        /// </summary>
-        private struct OSVERSIONINFOEX
-        {
-            public int dwOSVersionInfoSize;
-            public int dwMajorVersion;
-            public int dwMinorVersion;
-            public int dwBuildNumber;
-            public int dwPlatformId;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-            public string szCSDVersion;
-            public short wServicePackMajor;
-            public short wServicePackMinor;
-            public short wSuiteMask;
-            public byte wProductType;
-            public byte wReserved;
         }
     }
 }

@@ -92,6 +92,14 @@ namespace DraveZo
 		/// <returns>The meta source, or an empty string</returns>
 		public static string GetMetaSource(string toolChangeXML)
 		{
+			return GetMetaAttribute(toolChangeXML, "source");
+		}
+
+		/// <summary>
+		/// The named attribute of the tool change's meta element, or an empty string.
+		/// </summary>
+		private static string GetMetaAttribute(string toolChangeXML, string name)
+		{
 			string metaSource = string.Empty;
 			if (string.IsNullOrEmpty(toolChangeXML))
 			{
@@ -110,7 +118,7 @@ namespace DraveZo
 			if (metaNode != null)
 			{
 				XmlAttributeCollection attribs = (XmlAttributeCollection)metaNode.Attributes;
-				XmlAttribute attr = (XmlAttribute)attribs.GetNamedItem("source");
+				XmlAttribute attr = (XmlAttribute)attribs.GetNamedItem(name);
 				if (attr != null)
 				{
 					metaSource = attr.Value;
@@ -435,18 +443,7 @@ namespace DraveZo
 		/// </summary>
 		public static string GetMetaInputType(string toolChangeXML)
 		{
-			if (string.IsNullOrEmpty(toolChangeXML))
-			{
-				return string.Empty;
-			}
-			XmlDocument xmlDoc = new XmlDocument();
-			xmlDoc.LoadXml("<SMARTToolChange></SMARTToolChange>");
-			XmlDocumentFragment docFrag = xmlDoc.CreateDocumentFragment();
-			docFrag.InnerXml = toolChangeXML;
-			xmlDoc.DocumentElement.AppendChild(docFrag);
-			XmlNode metaNode = xmlDoc.SelectSingleNode("/SMARTToolChange/meta");
-			XmlAttribute attr = metaNode != null ? (XmlAttribute)metaNode.Attributes.GetNamedItem("input_type") : null;
-			return attr != null ? attr.Value : string.Empty;
+			return GetMetaAttribute(toolChangeXML, "input_type");
 		}
 
 		// Board pen widths of the four pen sizes, thinnest first; the thickness slider runs over
