@@ -92,7 +92,7 @@ namespace VelleVio_Word_All
         {
             foreach (var handler in _windowHandlers.Values)
                 if (handler.InkOverlayEx != null)
-                    handler.InkOverlayEx.SendOverlayMessage(bEraser ? "showeraserbubble" : "showchoosecolorbubble");
+                    handler.InkOverlayEx.SendOverlayMessage(bEraser ? TorneNex.CommsStringsOffice.AwareSubTypeEraserBubble : TorneNex.CommsStringsOffice.AwareSubTypePensBubble);
         }
 
         public void ExecuteMSO(string cmd)

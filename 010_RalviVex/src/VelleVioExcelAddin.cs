@@ -93,7 +93,7 @@ namespace RalviVex
         {
             foreach (var handler in _windowHandlers.Values)
                 if (handler.InkOverlayEx != null)
-                    handler.InkOverlayEx.SendOverlayMessage(bEraser ? "showeraserbubble" : "showchoosecolorbubble");
+                    handler.InkOverlayEx.SendOverlayMessage(bEraser ? TorneNex.CommsStringsOffice.AwareSubTypeEraserBubble : TorneNex.CommsStringsOffice.AwareSubTypePensBubble);
         }
 
         public void ExecuteMSO(string cmd)
