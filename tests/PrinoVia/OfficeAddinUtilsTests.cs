@@ -32,8 +32,10 @@ namespace VelleVio.Tests
                     Assert.Equal("file:///" + dir + @"Office\" + host + @"\" + name + ".vsto|vstolocal", k.GetValue("Manifest"));
                 Assert.True(OfficeAddinUtils.HasAddinForOfficeApplication(found));
 
-                // The user's LoadBehavior is kept across an uninstall and the next install.
+                // Only LoadBehavior 3 counts as installed. The user's LoadBehavior is kept across
+                // an uninstall and the next install.
                 using (RegistryKey k = Registry.CurrentUser.OpenSubKey(key, true)) k.SetValue("LoadBehavior", 2);
+                Assert.False(OfficeAddinUtils.HasAddinForOfficeApplication(found));
                 OfficeAddinUtils.UninstallOfficeAddin(app);
                 Assert.Null(Registry.CurrentUser.OpenSubKey(key));
                 Assert.False(OfficeAddinUtils.HasAddinForOfficeApplication(found));
