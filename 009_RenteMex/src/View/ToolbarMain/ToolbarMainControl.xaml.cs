@@ -89,6 +89,7 @@ namespace RenteMex.View.ToolbarMain
 
             set
             {
+                miniToolbarImage.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
                 if (_bIsCorporate)
                 {
                     mainTextLabel.Margin = _bIsVelleVioActive ? new System.Windows.Thickness(2, 0, 0, 0) : new System.Windows.Thickness(0);
