@@ -18,6 +18,7 @@ namespace VelleVio_Word_All
         internal Application Application;
         private SBSDKHelper connector;
         private ToolSelector selector;
+        private OfficeAddinOverlays overlays;
         private readonly Dictionary<int, XmlAnnotWindowHandler> _windowHandlers = new Dictionary<int, XmlAnnotWindowHandler>();
 
         public VelleVioWordAddin(Factory factory, IServiceProvider serviceProvider)
@@ -47,6 +48,7 @@ namespace VelleVio_Word_All
                 Logger.Log(LogLevel.LOG_LEVEL_ERROR, "VelleVioWordAddin:ThisAddIn_Startup", "Failed to initialize the VelleVioConnector, exiting");
                 return;
             }
+            overlays = new OfficeAddinOverlays(connector.HasAttachedBoard);
             selector = new ToolSelector(Application) { MSOHandler = this };
             selector.ShowChooseColorBubble += ShowChooseColorBubble;
             connector.PointerTypeChanged += selector.connector_ToolTypeChanged;
@@ -58,6 +60,8 @@ namespace VelleVio_Word_All
 
         private void ThisAddIn_Shutdown(object sender, EventArgs e)
         {
+            if (overlays != null)
+                overlays.Shutdown();
             foreach (var handler in _windowHandlers.Values)
                 handler.Disconnect();
             _windowHandlers.Clear();
@@ -72,6 +76,7 @@ namespace VelleVio_Word_All
             var handler = new XmlAnnotWindowHandler(new IntPtr(hWnd));
             _windowHandlers.Add(hWnd, handler);
             handler.Init();
+            overlays.Add(handler.HWND, (overlay, overlayEx) => { handler.InkOverlay = overlay; handler.InkOverlayEx = overlayEx; });
             selector.AddXmlAnnotHandler(handler);
             if (!selector.AcceptToolChanges)
                 selector.AcceptToolChanges = true;
@@ -83,6 +88,7 @@ namespace VelleVio_Word_All
             if (_windowHandlers.TryGetValue(doc.ActiveWindow.Hwnd, out handler))
             {
                 selector.removeXmlAnnothandler(handler);
+                overlays.Remove(handler.HWND);
                 handler.Disconnect();
                 _windowHandlers.Remove(doc.ActiveWindow.Hwnd);
             }

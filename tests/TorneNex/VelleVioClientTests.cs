@@ -53,7 +53,7 @@ namespace VelleVio.Tests
             }
         }
 
-        private static void Write(NamedPipeServerStream server, string text)
+        internal static void Write(NamedPipeServerStream server, string text)
         {
             var bytes = Encoding.UTF8.GetBytes(text);
             server.Write(bytes, 0, bytes.Length);
