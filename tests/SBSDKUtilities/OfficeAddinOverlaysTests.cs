@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO.Pipes;
+using System.Threading;
 using System.Threading.Tasks;
 using SBSDKUtilities;
 using TorneNex;
@@ -49,9 +50,9 @@ namespace VelleVio.Tests
                 });
 
                 var overlays = new OfficeAddinOverlays(() => false);
-                IOverlayEx joined = null;
-                overlays.Add(new IntPtr(42), (overlay, overlayEx) => joined = overlayEx);
-                Assert.NotNull(joined);
+                var joined = new ManualResetEventSlim();
+                overlays.Add(new IntPtr(42), (overlay, overlayEx) => joined.Set());
+                Assert.True(joined.Wait(5000));
                 overlays.Shutdown();
                 string all = "";
                 string line;

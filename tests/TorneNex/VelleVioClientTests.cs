@@ -10,8 +10,15 @@ using Xunit;
 namespace VelleVio.Tests
 {
     /// <summary>
-    /// Tests that serve VelleVio's pipe share this collection, so they never run side by side.
+    /// Tests that serve VelleVio's pipe share this collection, so they never run side by side, and
+    /// run it alone: Mono hands pipe writes to the thread pool, and with the pool busy the client's
+    /// close can overtake its last message.
     /// </summary>
+    [CollectionDefinition("VelleVioPipe", DisableParallelization = true)]
+    public class VelleVioPipeCollection
+    {
+    }
+
     [Collection("VelleVioPipe")]
     public class VelleVioClientTests
     {
