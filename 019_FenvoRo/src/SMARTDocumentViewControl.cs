@@ -93,6 +93,15 @@ namespace FenvoRo
         /// </summary>
         public void OpenDocument(string filename, bool isTemporaryFile)
         {
+            // Asked for before the control is shown (the file named at start): opened once it has
+            // loaded, so its dialogs and messages have a shown window to sit over.
+            if (!IsLoaded)
+            {
+                RoutedEventHandler openOnLoad = null;
+                openOnLoad = (sender, e) => { Loaded -= openOnLoad; OpenDocument(filename, isTemporaryFile); };
+                Loaded += openOnLoad;
+                return;
+            }
             if (filename == null)
             {
                 OpenFileDialog dlg = new OpenFileDialog();

@@ -1,6 +1,7 @@
 // Stands in for the PDF engine (pdftron): pdftron.PDF's document, page, rectangle, image and
 // annotation classes. The documents are PDFsharp documents; this hands the real work on to PDFsharp.
 using System;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -188,10 +189,25 @@ namespace pdftron.PDF
 
         Image(PdfImage image, int width, int height) { PdfImage = image; _width = width; _height = height; }
 
-        /// <summary>The image file (JPEG, PNG, BMP as PDFsharp reads them) embedded in the document.</summary>
+        /// <summary>
+        /// The image file embedded in the document. PDFsharp reads JPEG, PNG and BMP; any other
+        /// image (GIF, TIFF) is handed on as PNG.
+        /// </summary>
         public static Image Create(PDFDoc doc, string filename)
         {
-            XImage image = XImage.FromFile(filename);
+            XImage image;
+            using (System.Drawing.Image picture = System.Drawing.Image.FromFile(filename))
+            {
+                if (new[] { ImageFormat.Jpeg, ImageFormat.Png, ImageFormat.Bmp }.Contains(picture.RawFormat))
+                    image = XImage.FromFile(filename);
+                else
+                {
+                    MemoryStream png = new MemoryStream();
+                    picture.Save(png, ImageFormat.Png);
+                    png.Position = 0;
+                    image = XImage.FromStream(png);
+                }
+            }
             return new Image(new PdfImage(doc.Pdf, image), image.PixelWidth, image.PixelHeight);
         }
 
