@@ -28,6 +28,7 @@ namespace TorneNex
         private Thread _connectThread;
         private AutoResetEvent _connectThreadWaitEvent = new AutoResetEvent(false);
         private ManualResetEvent _connectThreadExitEvent = new ManualResetEvent(false);
+        private IAsyncResult _lastWrite;
 
         internal delegate void CommsConnectionStateHandler(ConnectionState state);
 
@@ -78,6 +79,12 @@ namespace TorneNex
             _connectThreadWaitEvent.Set();
             try
             {
+                // A message sent just before Shutdown (an add-in's "addinshuttingdown") may still
+                // be being written; it gets up to 500 ms to reach the pipe before the pipe closes.
+                if (_lastWrite != null)
+                {
+                    _lastWrite.AsyncWaitHandle.WaitOne(500);
+                }
                 client.Close();
                 // Shutdown waits at most 500 ms for the thread to exit, then continues either way.
                 _connectThreadExitEvent.WaitOne(500);
@@ -282,7 +289,7 @@ namespace TorneNex
 
                 // The write is asynchronous, so write failures are handled in ProcessWriteResult.
                 // A failure here closes the client but does not change the connection state.
-                client.BeginWrite(msgData, 0, msgData.Length, ProcessWriteResult,null);               
+                _lastWrite = client.BeginWrite(msgData, 0, msgData.Length, ProcessWriteResult,null);               
                 client.Flush();
  
             }

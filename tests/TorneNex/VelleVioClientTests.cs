@@ -11,8 +11,8 @@ namespace VelleVio.Tests
 {
     /// <summary>
     /// Tests that serve VelleVio's pipe share this collection, so they never run side by side, and
-    /// run it alone: Mono hands pipe writes to the thread pool, and with the pool busy the client's
-    /// close can overtake its last message.
+    /// run it alone: Mono runs pipe reads and writes on the thread pool, and with the pool held by
+    /// other tests a reply can miss the tests' timed waits.
     /// </summary>
     [CollectionDefinition("VelleVioPipe", DisableParallelization = true)]
     public class VelleVioPipeCollection
