@@ -8,6 +8,8 @@ using Xunit;
 
 namespace VelleVio.Tests
 {
+    // Writes settings to the registry, where the clean-up and add-in tests delete keys; runs apart.
+    [Collection("Registry")]
     public class DraveZoTests
     {
         [Fact]

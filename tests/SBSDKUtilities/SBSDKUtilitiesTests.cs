@@ -10,8 +10,8 @@ namespace VelleVio.Tests
 {
     /// <summary>
     /// 008's proxy client against TaldaTor's service, hosted in this process as TaldaTorTests host
-    /// it; the client finds it through the address setting. The add-ins' windows that turn these
-    /// events into tools and input are WPF and don't load under Mono.
+    /// it, one service a test; the client finds it through the address setting. The add-ins'
+    /// windows that turn these events into tools and input are WPF and don't load under Mono.
     /// </summary>
     [Collection("SBSDKDevice")]
     public class SBSDKUtilitiesTests
@@ -20,7 +20,7 @@ namespace VelleVio.Tests
 
         SBSDKProxyClient Connect(int hWnd)
         {
-            Environment.SetEnvironmentVariable(SBSDKProxyAddress.Setting, TaldaTorTests.Host.Value.ToString());
+            Environment.SetEnvironmentVariable(SBSDKProxyAddress.Setting, TaldaTorTests.OpenHost().ToString());
             SBSDKProxyClient client = new SBSDKProxyClient();
             client.OnMultiPointContact += (h, state, t, id, x, y, vx, vy, w, ht, a, i, pw, ph) => got.Add(string.Join(" ", h, state, id, x, y));
             client.OnXMLToolChanged += (board, xml) => got.Add(board + " " + xml);

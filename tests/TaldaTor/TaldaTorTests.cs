@@ -20,20 +20,16 @@ namespace VelleVio.Tests
     [Collection("SBSDKDevice")]
     public class TaldaTorTests
     {
-        internal static readonly Lazy<Uri> Host = new Lazy<Uri>(() =>
+        static readonly Lazy<Form1> UiForm = new Lazy<Form1>(() =>
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Uri address = new Uri("net.tcp://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/vellevioservices_sbsdk");
-            free.Stop();
+            Form1 form = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
-                Form1 form = new Form1();
+                form = new Form1();
                 SBSDKProxy.FormInstance = form;
-                ServiceHost host = new ServiceHost(typeof(SBSDKProxy), address);
-                host.AddServiceEndpoint(typeof(ISBSDKProxy), SBSDKProxyAddress.CreateBinding(address, 8388608), SBSDKProxyAddress.EndpointName);
-                host.Open();
+                // The handle is made before the loop runs, so services can be opened on this thread.
+                IntPtr handle = form.Handle;
                 ready.Set();
                 Application.Run(form);
             });
@@ -41,8 +37,27 @@ namespace VelleVio.Tests
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             ready.WaitOne();
-            return address;
+            return form;
         });
+
+        /// <summary>
+        /// Opens a service of its own for a test, on the form's thread, and gives its address. Under
+        /// Mono a net.tcp listener can drop a connection made while one it served before is closing.
+        /// </summary>
+        internal static Uri OpenHost()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Uri address = new Uri("net.tcp://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/vellevioservices_sbsdk");
+            free.Stop();
+            UiForm.Value.Invoke(new MethodInvoker(() =>
+            {
+                ServiceHost host = new ServiceHost(typeof(SBSDKProxy), address);
+                host.AddServiceEndpoint(typeof(ISBSDKProxy), SBSDKProxyAddress.CreateBinding(address, 8388608), SBSDKProxyAddress.EndpointName);
+                host.Open();
+            }));
+            return address;
+        }
 
         [CallbackBehavior(UseSynchronizationContext = false)]
         class Client : ISBSDKProxyCallback
@@ -51,10 +66,10 @@ namespace VelleVio.Tests
             public readonly DuplexChannelFactory<ISBSDKProxy> Factory;
             public readonly ISBSDKProxy Proxy;
 
-            public Client()
+            public Client(Uri host)
             {
                 Factory = new DuplexChannelFactory<ISBSDKProxy>(new InstanceContext(this),
-                    SBSDKProxyAddress.CreateBinding(Host.Value, 8388608), SBSDKProxyAddress.Endpoint(Host.Value));
+                    SBSDKProxyAddress.CreateBinding(host, 8388608), SBSDKProxyAddress.Endpoint(host));
                 Proxy = Factory.CreateChannel();
             }
 
@@ -76,7 +91,7 @@ namespace VelleVio.Tests
             SBSDKDevice.Boards.Clear();
             SBSDKDevice.Boards.Add(new SBSDKBoard(0, 0, 1920, 1080));
             SBSDKDevice.Boards.Add(new SBSDKBoard(1920, 100, 3200, 900) { Status = _SBCSDK_BOARD_STATUS.SBC_BOARD_NOT_RESPONDING });
-            Client c = new Client();
+            Client c = new Client(OpenHost());
             long id = c.Proxy.CreateSBSDKInstance(5001, SBSDKSetupOptions.None);
             Assert.True(c.Proxy.RegisterHWND(id, new IntPtr(501), SBSDKWindowOptions.Annotations));
             Assert.True(c.Proxy.CheckConnection(id));
@@ -96,7 +111,7 @@ namespace VelleVio.Tests
         [Fact]
         public void SetSBSDKToolReachesSdkAsToolXml()
         {
-            Client c = new Client();
+            Client c = new Client(OpenHost());
             long id = c.Proxy.CreateSBSDKInstance(5002, SBSDKSetupOptions.None);
             c.Proxy.SetSBSDKTool(id, TouchInputType.InputType_Pen, SBSDKToolType.SBSDK_Pen, Color.FromArgb(255, 0, 128), 5, true);
             Assert.Equal("<polyline stroke=\"#ff0080\" stroke-width=\"5\" hilighter=\"1\" opacity=\"0.50\" />  <meta source=\"VelleVio\" /><tool_meta_data mode=\"pen\" />", SBSDKDevice.ToolXml);
@@ -108,7 +123,8 @@ namespace VelleVio.Tests
         [Fact]
         public void ContactAndToolChangeReachTheRightClient()
         {
-            Client a = new Client(), b = new Client();
+            Uri host = OpenHost();
+            Client a = new Client(host), b = new Client(host);
             long ia = a.Proxy.CreateSBSDKInstance(5003, SBSDKSetupOptions.None);
             long ib = b.Proxy.CreateSBSDKInstance(5004, SBSDKSetupOptions.None);
             a.Proxy.RegisterHWND(ia, new IntPtr(601), SBSDKWindowOptions.None);
@@ -136,7 +152,8 @@ namespace VelleVio.Tests
         [Fact]
         public void DeadClientIsDroppedByKeepAlive()
         {
-            Client live = new Client(), dead = new Client();
+            Uri host = OpenHost();
+            Client live = new Client(host), dead = new Client(host);
             long il = live.Proxy.CreateSBSDKInstance(5005, SBSDKSetupOptions.None);
             long id = dead.Proxy.CreateSBSDKInstance(5006, SBSDKSetupOptions.None);
             dead.Factory.Abort();
