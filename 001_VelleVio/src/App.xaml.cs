@@ -59,14 +59,14 @@ namespace VelleVio
                     strException += "\n\nException Source: " + e.Exception.Source;
                     strException += "\nException Message: " + e.Exception.Message;
                     strException += "\nException StackTrace:\n" + e.Exception.StackTrace;
-                    strException += "\nException TargetSite:\n   " + e.Exception.TargetSite.ToString();
+                    strException += "\nException TargetSite:\n   " + Convert.ToString(e.Exception.TargetSite);
 
                     if (e.Exception.InnerException != null)
                     {
                         strException += "\n\nInnerException Source: " + e.Exception.InnerException.Source;
                         strException += "\nInnerException Message: " + e.Exception.InnerException.Message;
                         strException += "\nInnerException StackTrace:\n" + e.Exception.InnerException.StackTrace;
-                        strException += "\nInnerException TargetSite:\n   " + e.Exception.InnerException.TargetSite.ToString();
+                        strException += "\nInnerException TargetSite:\n   " + Convert.ToString(e.Exception.InnerException.TargetSite);
                     }
                 }
 
@@ -153,7 +153,7 @@ namespace VelleVio
             WatchShutdownFlag();
 
             // In case irregards are set, we will start it before we check the Share SBSDK settings not to mess the started Shared SBSDK Proxy
-            if (!bIsAutoRun)
+            if (!bIsAutoRun && !Array.Exists(e.Args, arg => arg.Equals("-a") || arg.Equals("-A")))
             {
                 StartSBSDKProxyInstance();
             }
