@@ -624,7 +624,10 @@ namespace VelleVio
                     // CreateNote adds the pointer to IsNoteCreate, so this branch runs once per
                     // stroke; later moves wait in the next branch until the note's Loaded event
                     // adds the pointer to IsNoteLaunched.
-                    CreateNote(pointerId, pts, bStylusEvent);
+                    if (!NotesListWithPointID.ContainsKey(pointerId))
+                    {
+                        CreateNote(pointerId, pts, bStylusEvent);
+                    }
                 }
                 else if (IsNoteLaunched.Contains(pointerId))
                 {
@@ -1543,7 +1546,7 @@ namespace VelleVio
                 // ends the contact.
                 for (int i = 0; i < iCount - 1; i++)
                 {
-                    SBSDKDesktopConnector_SBContactMove(e.StylusDevice.Id, PointToScreen(spc[i].ToPoint()));
+                    SBSDKDesktopConnector_SBContactMove(e.StylusDevice.Id, PointToScreen(spc[i].ToPoint()), true);
                 }
 
                 SBSDKDesktopConnector_SBContactEnd(e.StylusDevice.Id, PointToScreen(spc[iCount - 1].ToPoint()));
