@@ -730,10 +730,10 @@ namespace VelleVio
                                 //This is so we can unregister a event to the console without changing our access level
                                 var subType = msg.SubType;
 
-                                if (!senders.ContainsKey(id)) return;
-
-                                lock (senders[id])
+                                lock (senders)
                                 {
+                                    if (!senders.ContainsKey(id)) return;
+
                                     foreach (var data in senders[id])
                                     {
                                         if (data.Sender == sender)
