@@ -502,7 +502,12 @@ namespace VelleVio
             }
 
             List<IntPtr> overlaysToClose = new List<IntPtr>();    
-            foreach(KeyValuePair<IntPtr, IOverlay> map in m_overlays)
+            List<KeyValuePair<IntPtr, IOverlay>> overlaySnapshot;
+            lock (m_overlays)
+            {
+                overlaySnapshot = m_overlays.ToList();
+            }
+            foreach(KeyValuePair<IntPtr, IOverlay> map in overlaySnapshot)
             {
                 IntPtr hWndOverlay = map.Key;
 
@@ -521,7 +526,7 @@ namespace VelleVio
                 if (m_disabledWindowList.Count(s => (s.hWnd == hWndOverlay)) != 0 &&
                     m_previouslyDisabledWindowList.Count(s => (s.hWnd == hWndOverlay)) == 0)
                 {
-                    map.Value.Hide();
+                    MainThreadInvoker.BeginInvoke(new Action(map.Value.Hide));
                 }
             }
             // Closing is queued to the UI thread, but the dictionary entry is removed at once. A
@@ -529,10 +534,14 @@ namespace VelleVio
             foreach(IntPtr h in overlaysToClose)
             {
                 int dummy = h.ToInt32();
-                IOverlay overlay = m_overlays[h];
+                IOverlay overlay;
+                lock (m_overlays)
+                {
+                    overlay = m_overlays[h];
+                    // remove the overlay from the overlay set 
+                    m_overlays.Remove(h);
+                }
                 MainThreadInvoker.BeginInvoke(new CloseOverlayDelegate(CloseOverlay), overlay);
-                // remove the overlay from the overlay set 
-                m_overlays.Remove(h);
             }
         }
 
@@ -611,7 +620,10 @@ namespace VelleVio
                 // is this a null decision made already.. if so, we're done
                 if (excludeNullOverlay && m_overlays.ContainsKey(hWnd) && m_overlays[hWnd] is NullOverlay)
                 {
-                    m_overlays.Remove(hWnd);
+                    lock (m_overlays)
+                    {
+                        m_overlays.Remove(hWnd);
+                    }
                 }
                 if (!m_overlays.ContainsKey(hWnd))
                 {
@@ -651,7 +663,10 @@ namespace VelleVio
                             _connectorInstance.Pen2UpStateChange += (overlay as SMARTDefaultOverlay).Pen2UpStateChange;
                             ((overlay as SMARTDefaultOverlay) as SMARTDefaultOverlay).ExitAppAsked += VelleVioController_ExitAppAsked;
                         }
-                        m_overlays[hWnd] = overlay;
+                        lock (m_overlays)
+                        {
+                            m_overlays[hWnd] = overlay;
+                        }
 
                         if (_showChangingLink)
                             overlay.ShowVelleVioIsChangingLink();
