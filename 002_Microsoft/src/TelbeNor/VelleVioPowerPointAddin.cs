@@ -296,14 +296,16 @@ namespace TelbeNor
 
 		private void UpdatePresentationData(OPres Pres)
 		{
-			if (_presentationData.ContainsKey(Marshal.GetIUnknownForObject(Pres)))
+			IntPtr pUnk = Marshal.GetIUnknownForObject(Pres);
+			if (_presentationData.ContainsKey(pUnk))
 			{
-				_presentationData[Marshal.GetIUnknownForObject(Pres)].HWNDs.Clear();
+				_presentationData[pUnk].HWNDs.Clear();
 				foreach (OWnd w in Pres.Windows)
 				{
-					_presentationData[Marshal.GetIUnknownForObject(Pres)].HWNDs.Add(w.HWND);
+					_presentationData[pUnk].HWNDs.Add(w.HWND);
 				}
 			}
+			Marshal.Release(pUnk);
 		}
 		
 		private void WarnAboutReducedFunctionality(OPres Pres)
@@ -356,7 +358,7 @@ namespace TelbeNor
 						{
 							connector.Dispatcher.BeginInvoke(
 								new UpdateXMLAnnotationHandlerDelegate(UpdateXMLAnnotHandler), 
-								new object[]{hWnd});
+								new object[]{hWndParent});
 						}
 					}
 				}
@@ -2213,6 +2215,7 @@ namespace TelbeNor
 			wndData.caption = caption;
 			GCHandle gch = GCHandle.Alloc(wndData);
 			SBSDKUtilities.WindowsInteropUtils.EnumWindows(new SBSDKUtilities.WindowsInteropUtils.EnumWindowsProc(EnumWindow), GCHandle.ToIntPtr(gch));
+			gch.Free();
 			if (!wndData.hWnd.Equals(IntPtr.Zero))
 			{
 				IntPtr hWnd = wndData.hWnd;
@@ -2221,6 +2224,7 @@ namespace TelbeNor
 					GCHandle gch2 = GCHandle.Alloc(result);
 					// Since we are matching the caption, it should be an affirmative match
 					SBSDKUtilities.WindowsInteropUtils.EnumChildWindows(hWnd, new SBSDKUtilities.WindowsInteropUtils.EnumWindowsProc(EnumChildWindow), GCHandle.ToIntPtr(gch2));
+					gch2.Free();
 				}
 			}
 			return result;
@@ -2254,6 +2258,7 @@ namespace TelbeNor
 						GCHandle gch2 = GCHandle.Alloc(wndDataMDI);
 						// Since we are matching the caption, it should be an affirmative match
 						SBSDKUtilities.WindowsInteropUtils.EnumChildWindows(hWnd, new SBSDKUtilities.WindowsInteropUtils.EnumWindowsProc(EnumChildWindowMDI), GCHandle.ToIntPtr(gch2));
+						gch2.Free();
 						if (wndDataMDI.hWndFound != IntPtr.Zero)
 						{
 							wndData.hWnd = wndDataMDI.hWndFound;
@@ -2405,11 +2410,11 @@ namespace TelbeNor
 					{
 						names.Add(sh.Name);
 					}
-					if (s.Highlighter)
+					if (sh != null && s.Highlighter)
 					{
 						sh.Tags.Add("highlighter", "true");
 					}
-					else
+					else if (sh != null)
 					{
 						sh.Tags.Add("highlighter", "false");
 					}
