@@ -195,8 +195,9 @@ namespace VelleVioOverlayBase
                     processInfoConfig.Add(pi);
                 }
             }
-            // Included entries are appended to the static whitelist, not the returned list; each
-            // read adds to it again, so Reinitialize can leave duplicates.
+            // Included entries replace the contents of the static whitelist, not the returned
+            // list, so each read reloads it from the file.
+            _whitelistedProcesses.Clear();
             foreach (XmlNode node in doc.SelectNodes("/VelleVioOverlays/IncludedWindows/ProcessInfo"))
             {
                 ProcessInfo pi = ProcessInfo.FromXML(node);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DraveZo;
 using VelleVioOverlayBase;
 using Xunit;
@@ -65,6 +66,19 @@ namespace VelleVio.Tests
             Assert.True(Excluded(Window("notepad")));
             Assert.True(Excluded(Window("mspaint", "a <b> & \"c\"")));
             Assert.False(Excluded(Window("mspaint", "other")));
+        }
+
+        [Fact]
+        public void IncludedWindowsAreWrittenOnceHoweverOftenAProcessIsAdded()
+        {
+            File.WriteAllText(ConfigFile, "<VelleVioOverlays version=\"1.1\"><ExcludedWindows /><IncludedWindows><ProcessInfo ProcessName=\"winword\" /></IncludedWindows></VelleVioOverlays>");
+            NullOverlay.Reinitialize();
+
+            NullOverlay.AddProcessToNullOverlayList(Window("notepad"));
+            NullOverlay.AddProcessToNullOverlayList(Window("mspaint"));
+
+            Assert.Single(Regex.Matches(File.ReadAllText(ConfigFile), "winword"));
+            Assert.Single(NullOverlay.WhitelistedProcessInfo);
         }
 
         [Fact]
