@@ -83,8 +83,11 @@ namespace DraveZo
                     return;
                 }
 
-                // Unboxing throws for any value that is not a DWORD, and nothing catches it here.
-                _logLevel = (LogLevel)debugLevel;
+                // Only a DWORD value is used; any other kind leaves the level at its default.
+                if (debugLevel is int)
+                {
+                    _logLevel = (LogLevel)debugLevel;
+                }
             }
         }
 

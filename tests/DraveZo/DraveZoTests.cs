@@ -31,6 +31,20 @@ namespace VelleVio.Tests
         [Fact]
         public void LoggerWritesOnlyTheLevelTheArgumentSets()
         {
+            // A debug level stored as text is not a level; starting the log must not fail on it.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\DaltaTor\VelleVio"))
+            {
+                key.SetValue("AddinDebugLevel", "4");
+                try
+                {
+                    Logger.Init("UT");
+                }
+                finally
+                {
+                    key.DeleteValue("AddinDebugLevel");
+                }
+            }
+
             Logger.Init("UT", "-logerror");
             Logger.Log(LogLevel.ERROR, "Test", "kept {0}", 1);
             Logger.Log(LogLevel.INFO, "Test", "dropped");
