@@ -203,7 +203,7 @@ namespace DraveZo
         }
 
         /// <summary>
-        /// Makes the window topmost, then places it at HWND_TOP. The window is raised to the top of
+        /// Makes the window topmost, then places it at HWND_NOTOPMOST. The window is raised to the top of
         /// the z-order by passing through the topmost band. The second step runs only if the first
         /// succeeds. Both calls keep the current size and position.
         /// </summary>
@@ -212,7 +212,7 @@ namespace DraveZo
             bool result = NativeInteropMethods.SetWindowPos(hWnd, NativeInteropDefinitions.HWND_TOPMOST, 0, 0, 0, 0, NativeInteropMethods.SetWindowPosFlags.SWP_NOSIZE | NativeInteropMethods.SetWindowPosFlags.SWP_NOMOVE);
             if (result)
             {
-                result = NativeInteropMethods.SetWindowPos(hWnd, NativeInteropDefinitions.HWND_TOP, 0, 0, 0, 0, NativeInteropMethods.SetWindowPosFlags.SWP_NOSIZE | NativeInteropMethods.SetWindowPosFlags.SWP_NOMOVE);
+                result = NativeInteropMethods.SetWindowPos(hWnd, NativeInteropDefinitions.HWND_NOTOPMOST, 0, 0, 0, 0, NativeInteropMethods.SetWindowPosFlags.SWP_NOSIZE | NativeInteropMethods.SetWindowPosFlags.SWP_NOMOVE);
             }
             return result;
         }
