@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace DraveZo
 {
@@ -381,7 +382,7 @@ namespace DraveZo
                         && this.CalligraphicInk == comp.CalligraphicInk && this.Opacity == comp.Opacity)
                     {
                         if ((this.DashArray == null && comp.DashArray == null)
-                            || (this.DashArray != null && comp.DashArray != null && this.DashArray.Equals(comp.DashArray)))
+                            || (this.DashArray != null && comp.DashArray != null && this.DashArray.SequenceEqual(comp.DashArray)))
                         {
                             return true;
                         }
