@@ -210,9 +210,8 @@ namespace LorlaLia
 
                     SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
                     m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
-                    // This registers m_hWndAttached, not the window from the current loop
-                    // iteration.
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, ((IntPtr)m_hWndAttached).ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
+                    // This registers the window from the current loop iteration.
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, ((IntPtr)hWndPrimary).ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
 				}
             }
 
