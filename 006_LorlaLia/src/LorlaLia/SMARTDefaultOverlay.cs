@@ -386,13 +386,16 @@ namespace LorlaLia
             Matrix matrix,
             DoubleCollection dashArray)
         {
-            // If the mode prevents creating an acetate, m_overlay is still null here and the call
-            // throws.
+            // If the mode prevents creating an acetate, m_overlay is still null here and the
+            // stroke is not added.
             if (m_overlay == null)
             {
                 CreateAcetate();
             }
-            m_overlay.AddStroke(color, penWidth, isCalligraphic, isHighlighter, inkPoints, matrix, dashArray);
+            if (m_overlay != null)
+            {
+                m_overlay.AddStroke(color, penWidth, isCalligraphic, isHighlighter, inkPoints, matrix, dashArray);
+            }
         }
 
         public List<int> GetAllStrokeIds()
@@ -2268,7 +2271,7 @@ namespace LorlaLia
                 if (inkToolInput != null)
                 {
                     inkToolUsed = inkToolInput;
-                    inputType = InputType.HIDMouseInput;
+                    inputType = InputType.HIDPen;
                 }
                 if (inkToolPenHID != null)
                 {
