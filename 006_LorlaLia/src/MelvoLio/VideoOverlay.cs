@@ -153,7 +153,8 @@ namespace MelvoLio
                 rcWindow.Intersect(NativeInteropHelpers.GetWindowRectEx(m_hWndAttached));
                 // Shrinks by 10 pixels per side at the current DPI, so a bubble that only touches
                 // the player edge does not count.
-                rcWindow.Inflate(-10 * DPIUtils.DPIX, -10 * DPIUtils.DPIY);
+                if (!rcWindow.IsEmpty)
+                    rcWindow.Inflate(-10 * DPIUtils.DPIX, -10 * DPIUtils.DPIY);
 
                 System.Windows.Point topLeft = new System.Windows.Point(rcWindow.Left, rcWindow.Top);
                 System.Windows.Point topRight = new System.Windows.Point(rcWindow.Right, rcWindow.Top);
@@ -490,7 +491,7 @@ namespace MelvoLio
                         if (IsProcessRectFullscreen(windowRectInMetro) && IsProcessRectFullscreen(clientRect))
                         {
                             
-                            if (!m_bShowedNotification || (m_bIsVLC && m_toolBar.IsOverlayFullScreenMode == false))
+                            if (!m_bShowedNotification || (m_bIsVLC && m_toolBar != null && m_toolBar.IsOverlayFullScreenMode == false))
                             {
 
                                 m_bShowedNotification = true;
@@ -499,13 +500,15 @@ namespace MelvoLio
 
                             }
 
-                            m_toolBar.IsOverlayFullScreenMode = true;
+                            if (m_toolBar != null)
+                                m_toolBar.IsOverlayFullScreenMode = true;
                         }
                         else
                         {
                           // When the player leaves full screen the bubble is hidden but kept, so
                           // full screen detection later only shows it again under the VLC rule.
-                          m_toolBar.IsOverlayFullScreenMode = false;
+                          if (m_toolBar != null)
+                              m_toolBar.IsOverlayFullScreenMode = false;
                           if (_bubble != null)
                           {
                             _bubble.Hide();
