@@ -132,7 +132,7 @@ namespace ViewerSBSDKUtilities
 			_lastMouseEventGeneratedPointerId = pointerId;
 			// Environment.TickCount is in milliseconds, the same unit compared against the
 			// shared-memory timestamp.
-			_lastMouseEventGeneratedTimestamp = Environment.TickCount;
+			_lastMouseEventGeneratedTimestamp = unchecked((uint)Environment.TickCount);
 		}
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace ViewerSBSDKUtilities
 				m.m_timestamp = 0;
 			}
 
-			long now = Environment.TickCount;
+			long now = unchecked((uint)Environment.TickCount);
 			// Uses whichever record is newer, this process's own or the board service's, for both
 			// the pointer id and the age. For example, own=1000 and shared=900 means the own
 			// record is used.
