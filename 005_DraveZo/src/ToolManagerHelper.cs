@@ -242,12 +242,13 @@ namespace DraveZo
 					string strWidth = attr.Value;
 					// Tries an integer first. A fractional width such as "3.7" falls back to a
 					// double parse and is truncated to 3. A value that fails both parses becomes
-					// 2. The double parse uses the current culture.
+					// 2. The double parse uses the invariant culture.
 					bool ok = Int32.TryParse(strWidth, out width);
 					if (!ok)
 					{
 						double tempWidth = 0;
-						ok = double.TryParse(strWidth, out tempWidth);
+						ok = double.TryParse(strWidth, System.Globalization.NumberStyles.Float,
+							System.Globalization.CultureInfo.InvariantCulture, out tempWidth);
 						width = ok ? (int)tempWidth : 2;
 					}
 
@@ -319,7 +320,8 @@ namespace DraveZo
 					if (!ok)
 					{
 						double tempWidth = 0;
-						ok = double.TryParse(strWidth, out tempWidth);
+						ok = double.TryParse(strWidth, System.Globalization.NumberStyles.Float,
+							System.Globalization.CultureInfo.InvariantCulture, out tempWidth);
 						eraserWidth = ok ? (int)tempWidth : 0;
 					}
 				}
