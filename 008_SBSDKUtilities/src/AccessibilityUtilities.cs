@@ -101,12 +101,15 @@ namespace SBSDKUtilities
             }
 
             IAccessible[] accessibleChildren = new IAccessible[count];
+            object[] children = new object[count];
 
             int visual = 0;
 
             if (count != 0)
             {
-                AccessibleChildren(objAccessible, 0, count, accessibleChildren, ref visual);
+                AccessibleChildren(objAccessible, 0, count, children, ref visual);
+                for (int i = 0; i < count; i++)
+                    accessibleChildren[i] = children[i] as IAccessible;
             }
             return accessibleChildren;
         }
