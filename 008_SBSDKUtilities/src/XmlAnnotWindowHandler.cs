@@ -360,8 +360,7 @@ namespace SBSDKUtilities
             if (failed )
             {
                 Disconnect();
-                InitializeSBSDKProxyClient();
-                InitChildProxyClient();
+                Init();
             }
 
             try
@@ -376,7 +375,7 @@ namespace SBSDKUtilities
             if (failed)
             {
                 Disconnect();
-                InitializeSBSDKProxyClient();
+                Init();
             }
         }
 
