@@ -93,7 +93,7 @@ namespace RenteMex
             {
                 // Dismiss this popup upon opening of another popup
                 // Dismiss it only if it shares a common ancestor with the popup being shown
-                DependencyObject commonAncestor = source.PlacementTarget.FindCommonVisualAncestor(this.PlacementTarget);
+                DependencyObject commonAncestor = (source.PlacementTarget != null && this.PlacementTarget != null) ? source.PlacementTarget.FindCommonVisualAncestor(this.PlacementTarget) : null;
 
                 // With the flag false every other open popup closes; with it true only those
                 // sharing a visual ancestor with the new popup close.
