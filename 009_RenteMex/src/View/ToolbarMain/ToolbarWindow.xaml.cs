@@ -563,6 +563,7 @@ namespace RenteMex.View.ToolbarMain
                 opacityAnimation.To = 1.0;
                 opacityAnimation.Duration = new Duration(TimeSpan.FromSeconds(.5));
                 opacityAnimation.Completed += toolbarfadein_completed;
+                storyboardFadeIn.Children.Clear();
                 storyboardFadeIn.Children.Add(opacityAnimation);
 
                 Storyboard.SetTarget(opacityAnimation, this);
@@ -590,7 +591,9 @@ namespace RenteMex.View.ToolbarMain
                 fadeOutOpacityAnimation.From = 1.0;
                 fadeOutOpacityAnimation.To = 0.0;
                 fadeOutOpacityAnimation.Duration = new Duration(TimeSpan.FromSeconds(2));
+                fadeOutOpacityAnimation.Completed -= toolbarfadeout_completed;
                 fadeOutOpacityAnimation.Completed += toolbarfadeout_completed;
+                storyboardFadeOut.Children.Clear();
                 storyboardFadeOut.Children.Add(fadeOutOpacityAnimation);
                 // With FillBehavior.Stop, opacity returns to its base value when the storyboard
                 // ends. The completed handler therefore hides the window to keep it out of sight.
