@@ -35,14 +35,14 @@ namespace PelviLio
                     message += "\n\nException Source: " + e.Exception.Source;
                     message += "\nException Message: " + e.Exception.Message;
                     message += "\nException StackTrace:\n" + e.Exception.StackTrace;
-                    message += "\nException TargetSite:\n   " + e.Exception.TargetSite.ToString();
+                    message += "\nException TargetSite:\n   " + Convert.ToString(e.Exception.TargetSite);
 
                     if (e.Exception.InnerException != null)
                     {
                         message += "\n\nInnerException Source: " + e.Exception.InnerException.Source;
                         message += "\nInnerException Message: " + e.Exception.InnerException.Message;
                         message += "\nInnerException StackTrace:\n" + e.Exception.InnerException.StackTrace;
-                        message += "\nInnerException TargetSite:\n   " + e.Exception.InnerException.TargetSite.ToString();
+                        message += "\nInnerException TargetSite:\n   " + Convert.ToString(e.Exception.InnerException.TargetSite);
                     }
                 }
 
