@@ -119,8 +119,8 @@ namespace PelviLio
         #endregion Dependency Properties
 
         /// <summary>
-        /// Shared by every dialog instance; it is created once and shut down whenever any dialog
-        /// closes.
+        /// Shared by every dialog instance; it is created when none exists and shut down and
+        /// cleared whenever any dialog closes.
         /// </summary>
         static TorneNex.VelleVioClient _client = null;
         internal static VelleVioClient Client { get { return _client; } }
@@ -198,9 +198,9 @@ namespace PelviLio
         {
             if (_client != null)
             {
-                // Shutdown leaves _client set, so a later dialog reuses this instance rather than
-                // creating a new one.
+                // The instance is cleared after shutdown, so a later dialog creates a new one.
                 _client.Shutdown();
+                _client = null;
             }
         }
 
