@@ -109,15 +109,25 @@ namespace NSHTMLToRTFConverter
                         }
 
                         // Select-all then copy puts the rendered document on the system clipboard,
-                        // replacing whatever the user had there.
-                        browser.Document.ExecCommand("SelectAll", false, null);
-                        browser.Document.ExecCommand("Copy", false, null);
-
-                        if (Clipboard.ContainsText(TextDataFormat.Rtf))
+                        // temporarily replacing whatever the user had there.
+                        DataObject clipboardBackup;
+                        bool hasClipboardBackup = CopyClipBoardData(out clipboardBackup);
+                        try
                         {
-                            // Only RTF is read back; other clipboard formats produced by the copy
-                            // are ignored.
-                            rtf = (string)Clipboard.GetData(DataFormats.Rtf);
+                            browser.Document.ExecCommand("SelectAll", false, null);
+                            browser.Document.ExecCommand("Copy", false, null);
+
+                            if (Clipboard.ContainsText(TextDataFormat.Rtf))
+                            {
+                                // Only RTF is read back; other clipboard formats produced by the copy
+                                // are ignored.
+                                rtf = (string)Clipboard.GetData(DataFormats.Rtf);
+                            }
+                        }
+                        finally
+                        {
+                            if (hasClipboardBackup)
+                                Clipboard.SetDataObject(clipboardBackup, true);
                         }
                     }
                 }
