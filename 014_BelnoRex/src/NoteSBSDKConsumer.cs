@@ -85,9 +85,9 @@ namespace BelnoRex
                 {
                     if (hit is Image && (hit as Image).Name == "imgResize")
                     {
-                        // The resize grip always gets a real mouse press, so the window's own
+                        // The resize grip gets a real mouse press (except for id 0), so the window's own
                         // resize handling runs.
-                        return true;
+                        return contactId != 0;
                     }
                 }
 
