@@ -94,6 +94,14 @@ namespace VelleVio.Tests
         }
 
         [Fact]
+        public void RemovingASegmentKeepsTheSegmentBeforeIt()
+        {
+            List<InkPoint> points = Line(5, 10);
+            Utils.RemoveEntireSegment(points, 2);
+            Assert.Equal("0 10 20| 30 40", Pieces(points));
+        }
+
+        [Fact]
         public void GestureTimingTellsTapFromSwipe()
         {
             Assert.Equal(GestureType.Swipe, new GestureData(new Point(100, 100)).EndPoint(new Point(350, 130)).GestureType);

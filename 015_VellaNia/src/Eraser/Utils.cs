@@ -35,11 +35,18 @@ namespace VellaNia.Eraser
         }
 
         /// <summary>
-        /// Removes only the start point. The segment disappears because the previous point now
-        /// links to the following one, or the list begins there.
+        /// Removes only the start point when nothing links into it. If the previous point is
+        /// connected to it, the start point is kept as an end point instead.
         /// </summary>
         public static void RemoveEntireSegment(List<InkPoint> points, int iSegmentStartIndex)
         {
+            if (IsConnected(points, iSegmentStartIndex - 1))
+            {
+                InkPoint iPoint = points[iSegmentStartIndex];
+                iPoint.IsConnectedToNext = false;
+                points[iSegmentStartIndex] = iPoint;
+                return;
+            }
             points.RemoveAt(iSegmentStartIndex);
         }
 
