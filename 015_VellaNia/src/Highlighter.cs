@@ -151,10 +151,28 @@ namespace VellaNia
 
             _matrix.Transform(pts);
 
-            // The transformed points go into a single figure, so any break between strokes that
-            // RedrawPath would show is not kept here.
+            // The transformed points are written back figure by figure, so the breaks between
+            // strokes that RedrawPath builds are kept here.
+            int f = 0;
+            if (_pathFigures.Count > 0)
+                _figure = _pathFigures[0];
+            _segment = _figure.Segments[0] as PolyLineSegment;
             _figure.StartPoint = pts[0];
-            _segment.Points = new PointCollection(pts);
+            PointCollection segPts = new PointCollection();
+            for (int i = 1; i < pts.Length; i++)
+            {
+                if (!Points[i - 1].IsConnectedToNext && f + 1 < _pathFigures.Count)
+                {
+                    _segment.Points = segPts;
+                    _figure = _pathFigures[++f];
+                    _segment = _figure.Segments[0] as PolyLineSegment;
+                    _figure.StartPoint = pts[i];
+                    segPts = new PointCollection();
+                }
+                else
+                    segPts.Add(pts[i]);
+            }
+            _segment.Points = segPts;
         }
 
         public override void ApplyTransform(Matrix mat)
