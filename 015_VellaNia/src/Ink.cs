@@ -365,8 +365,7 @@ namespace VellaNia
                 {
                     theta = 180 - theta;
                 }
-                // This checks the start style even when an end cap is drawn.
-                if (_markerStart == MarkerStyle.Diamond)
+                if ((style == CapStyle.Start ? _markerStart : _markerEnd) == MarkerStyle.Diamond)
                 {
                     theta = theta + 45;
                 }
@@ -704,15 +703,24 @@ namespace VellaNia
         {
             if ((_startLineCap != null) || (_endLineCap != null))
             {
-                // mat replaces the stroke matrix, but caps still combine their existing transform
-                // with mat.
+                // mat replaces the stroke matrix; caps drop the previous stroke matrix from their
+                // transform and then combine it with mat.
+                Matrix previousInverse = _matrix;
+                if (previousInverse.HasInverse)
+                {
+                    previousInverse.Invert();
+                }
+                else
+                {
+                    previousInverse = Matrix.Identity;
+                }
                 Matrix = mat;
                 foreach (UIElement element in _uiElements)
                 {
                     if ((element == _startLineCap) || (element == _endLineCap))
                     {
                         Matrix existingTransformValue = element.RenderTransform.Value;
-                        Matrix newMatrixTransformValue = Matrix.Multiply(existingTransformValue, mat);
+                        Matrix newMatrixTransformValue = Matrix.Multiply(Matrix.Multiply(existingTransformValue, previousInverse), mat);
                         element.RenderTransform = new MatrixTransform(newMatrixTransformValue);
                     }
                     else
