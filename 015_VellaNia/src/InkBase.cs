@@ -192,11 +192,10 @@ namespace VellaNia
         /// <returns>the transformed bounding rect</returns>
         public virtual Rect GetTransformedBounds()
         {
-            // Only the two corners are transformed, so the result matches the true bounds only
-            // when the matrix has no rotation or flip.
-            Point topLeft = _matrix.Transform(new Point(_originalRect.Left, _originalRect.Top));
-            Point bottomRight = _matrix.Transform(new Point(_originalRect.Right, _originalRect.Bottom));
-            return new Rect(topLeft.X - _penWidth / 2, topLeft.Y - _penWidth / 2, bottomRight.X - topLeft.X + _penWidth, bottomRight.Y - topLeft.Y + _penWidth);
+            // All four corners are transformed, so rotated or flipped ink still gets its full bounds.
+            Rect bounds = _originalRect;
+            bounds.Transform(_matrix);
+            return new Rect(bounds.X - _penWidth / 2, bounds.Y - _penWidth / 2, bounds.Width + _penWidth, bounds.Height + _penWidth);
         }
 
         /// <summary>
