@@ -11,6 +11,7 @@ namespace VellaNia.Tools
     {
         protected Filters.AggregratePointProcessor _pointFilter;
         protected Dictionary<int, InkBase> _inkingObjs = new Dictionary<int, InkBase>();
+        private Dictionary<int, Filters.AggregratePointProcessor> _pointFilters = new Dictionary<int, Filters.AggregratePointProcessor>();
 
         internal BaseInkTool()
         {
@@ -28,15 +29,21 @@ namespace VellaNia.Tools
 
         public virtual Filters.AggregratePointProcessor GetPointFilter(int pointerId)
         {
+            Filters.AggregratePointProcessor filter;
+            if (_pointFilters.TryGetValue(pointerId, out filter))
+            {
+                return filter;
+            }
             return _pointFilter;
         }
 
         public virtual bool Init(int pointerId, DraveZo.InkTool tool, Model.InkPoint ptStart, bool enablePointFiltering = true)
         {
-            // One filter shared by all pointers; a new Init replaces it for pointers already
-            // drawing.
+            // Each pointer keeps its own filter, so pointers drawing at the same time stay
+            // independent.
             _pointFilter = new Filters.AggregratePointProcessor(enablePointFiltering);
             _pointFilter.PointerDown(ptStart);
+            _pointFilters[pointerId] = _pointFilter;
             InkBase ink;
 
             if (tool.CalligraphicInk)
