@@ -324,6 +324,11 @@ namespace VelleVio.PPTToolbar
                 m_stateMatchingTimer.Stop();
                 return;
             }
+            // -1 is stored as the slide count by RefreshData, so compare against the same value.
+            if (nextSlideIndex == -1)
+            {
+                nextSlideIndex = pptInfoProvider.GetSlideCount();
+            }
             //Check slide and click index for possible changes
             if ((m_currentSlideIndex != nextSlideIndex && m_currentSlideIndex != 0) ||
                 m_currentSlideClickIndex != nextClickIndex)
