@@ -38,11 +38,11 @@ namespace FenvoRo
 
                 if (zoomStr.Length > MaxStrLen12pt)
                 {
-                    return 9;
+                    return 9.0;
                 }
                 else
                 {
-                    return 11;
+                    return 11.0;
                 }
             }
             else if (targetType == typeof(string))
