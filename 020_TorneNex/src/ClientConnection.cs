@@ -81,7 +81,10 @@ namespace TorneNex
             {
                 // Only one handler per message type. Registering again replaces the earlier
                 // handler instead of adding to it.
-                _registeredHandlers[messageType] = handler;
+                lock (_registeredHandlers)
+                {
+                    _registeredHandlers[messageType] = handler;
+                }
             }
             return true;
         }
@@ -102,7 +105,10 @@ namespace TorneNex
             {
                 // Removes whatever handler is registered for the type, even when it is not the one
                 // passed in.
-                return _registeredHandlers.Remove(messageType);
+                lock (_registeredHandlers)
+                {
+                    return _registeredHandlers.Remove(messageType);
+                }
             }
             return true;
         }
@@ -122,7 +128,10 @@ namespace TorneNex
             if (overlayId > 0 && messageType != null)
             {
                 Tuple<int, string> tuple = new Tuple<int, string>(overlayId, messageType);
-                _registeredOverlayHandlers[tuple] = handler;
+                lock (_registeredOverlayHandlers)
+                {
+                    _registeredOverlayHandlers[tuple] = handler;
+                }
                 return true;
             }
             return false;
@@ -139,7 +148,10 @@ namespace TorneNex
         {
             // Removal goes by overlay id and type only; the handler argument is not compared.
             Tuple<int, string> tuple = new Tuple<int, string>(overlayId, messageType);
-            return _registeredOverlayHandlers.Remove(tuple);
+            lock (_registeredOverlayHandlers)
+            {
+                return _registeredOverlayHandlers.Remove(tuple);
+            }
         }
 
         /// <summary>
@@ -304,7 +316,10 @@ namespace TorneNex
             {
                 pending = new PendingResponse(timeoutMs);
                 // Registered before sending, so a very fast reply still finds its pending entry.
-                _pendingResponses[id] = pending;
+                lock (_pendingResponses)
+                {
+                    _pendingResponses[id] = pending;
+                }
             }
 
             // Send request
@@ -328,7 +343,10 @@ namespace TorneNex
                 }
                 // Removed whether or not a reply came. A reply that arrives later finds no entry
                 // and is discarded.
-                _pendingResponses.Remove(id);
+                lock (_pendingResponses)
+                {
+                    _pendingResponses.Remove(id);
+                }
             }
 
             // Messages sent without WaitForResponse report OK once SendMessage returns, with a
@@ -347,7 +365,10 @@ namespace TorneNex
                     PendingResponse pending = null;
                     // A reply for an id no longer waiting is dropped. It is not queued as an
                     // event.
-                    _pendingResponses.TryGetValue(msg.ResponseId, out pending);
+                    lock (_pendingResponses)
+                    {
+                        _pendingResponses.TryGetValue(msg.ResponseId, out pending);
+                    }
                     if (pending != null)
                     {
                         pending.SetResponse(msg);
@@ -377,17 +398,30 @@ namespace TorneNex
                 Tuple<int, string> overlayMsg = new Tuple<int, string>(msg.GetAsInt("OverlayId"), msg.SubType);
                 // A handler for a specific overlay takes precedence. Its generic type handler and
                 // the catch-all then do not see the message.
-                if (_registeredOverlayHandlers.ContainsKey(overlayMsg))
+                MessageHandler overlayHandler = null;
+                lock (_registeredOverlayHandlers)
+                {
+                    _registeredOverlayHandlers.TryGetValue(overlayMsg, out overlayHandler);
+                }
+                if (overlayHandler != null)
                 {
                     handled = true;
-                    _registeredOverlayHandlers[overlayMsg](msg);
+                    overlayHandler(msg);
                 }
             }
 
-            if (!handled && _registeredHandlers.ContainsKey(msgType))
+            if (!handled)
             {
-                handled = true;
-                _registeredHandlers[msgType](msg);
+                MessageHandler typeHandler = null;
+                lock (_registeredHandlers)
+                {
+                    _registeredHandlers.TryGetValue(msgType, out typeHandler);
+                }
+                if (typeHandler != null)
+                {
+                    handled = true;
+                    typeHandler(msg);
+                }
             }
 
             // If no handler was registered for this message fall back
