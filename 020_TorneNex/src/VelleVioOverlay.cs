@@ -96,7 +96,10 @@ namespace TorneNex
         internal void Shutdown()
         {
             if (_client != null)
+            {
                 _client.UnRegisterForOverlayMessage(OnMessage, _overlayId, "AcetateCreated");
+                _client.ConnectionStateChangedPriority -= new VelleVioCommsClient.CommsConnectionStateHandler(_client_ConnectionStateChanged);
+            }
             // Once _client is null, the methods that check it return false, null or an empty
             // result. Methods that do not check it will throw.
             _client = null;
@@ -591,6 +594,8 @@ namespace TorneNex
             {
                 // We're disconnected from the server, and the overlay is invalid
                 bReconnectRequired = true;
+                if (_overlayId > 0)
+                    UpdateClientRegistrations(false);
                 _overlayId = 0;
             }
             else if (state == ConnectionState.Connected && bReconnectRequired)
@@ -631,10 +636,11 @@ namespace TorneNex
             }
 
             // Replays state only on success. Configure goes first so the overlay is set up before
-            // the event subscriptions are restored. Client-side message registrations were never
-            // removed, so only the server-side requests are resent.
+            // the event subscriptions are restored. Client-side message registrations are made
+            // again under the new overlay id, then the server-side requests are resent.
             if (_overlayId > 0)
             {
+                UpdateClientRegistrations(true);
                 // Reconfigure the overlay with the state it was
                 Configure(this._configOptions, this._lastViewport);
 
@@ -652,6 +658,23 @@ namespace TorneNex
             }
 
             return success;
+        }
+
+        private void UpdateClientRegistrations(bool bRegister)
+        {
+            var names = new List<string> { "AcetateCreated" };
+            if (_closedEvent != null) names.Add("Closed");
+            if (_strokeEvent != null) names.Add("Stroke");
+            if (_strokeGroupEvent != null) names.Add("StrokeGroup");
+            if (_gesture != null) names.Add("Gesture");
+            if (_writeOverEvent != null) names.Add("WriteOver");
+            foreach (var name in names)
+            {
+                if (bRegister)
+                    _client.RegisterForOverlayMessage(OnMessage, _overlayId, name);
+                else
+                    _client.UnRegisterForOverlayMessage(OnMessage, _overlayId, name);
+            }
         }
     }
 }
