@@ -317,6 +317,7 @@ namespace VelleVio_Document_Viewer
                     this.app_close_logger.Close();
                     this.app_close_logger = null;
                 }
+                return;
             }
             else if (App.isCaptureTemporaryFile && result != MessageBoxResult.Cancel)
             {
