@@ -102,6 +102,8 @@ namespace VellaNia.Filters
 		{
 			// Without a next filter, the buffer holds the three points from this final move. Index
 			// 2 is replaced by the raw end point so the stroke ends exactly where the pen did.
+			if (!bStarted)
+				this.StartFilter(pt);
 			this.MoveFilter(pt);
 			
 			// We need to overwrite our last point on the output queue because we smoothed

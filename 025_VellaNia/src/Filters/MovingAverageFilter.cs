@@ -81,6 +81,8 @@ namespace VellaNia.Filters
                 base.EndFilter(pt);
                 return;
             }   
+            if (bStarted == false)
+                StartFilter(pt);
             MoveFilter(pt);
             if (_pNextFilter != null)
                 _pNextFilter.EndFilter(pt);
