@@ -160,8 +160,8 @@ namespace VellaNia
             btnType = m_strokeControl.HitTest(ptStrokeControl);
 
             //transform into drag control coordinates
-            Point ptDragControl = this.TranslatePoint(ptAdorner, m_dragControl);
-            if (btnType == StrokeControlButtonType.None)
+            Point ptDragControl = m_dragControl != null ? this.TranslatePoint(ptAdorner, m_dragControl) : ptAdorner;
+            if (btnType == StrokeControlButtonType.None && m_dragControl != null)
             {
                 if (m_dragControl.InputHitTest(this.TranslatePoint(ptAdorner, m_dragControl)) != null)
                 {
@@ -593,7 +593,11 @@ namespace VellaNia
                 }
 
                 //validation
-                if (positionInserted.X == 0 && positionInserted.Y == 0) return;
+                if (positionInserted.X == 0 && positionInserted.Y == 0)
+                {
+                    textRecognitionController_RecognitionCompleted(true);
+                    return;
+                }
 
                 // The working area is the usable area placed at the ink layer's screen origin.
                 // Without an adorned element it is an empty rectangle.
