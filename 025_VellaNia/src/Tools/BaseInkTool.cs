@@ -8,13 +8,14 @@ namespace VellaNia.Tools
     using System.Windows.Media;
 
     /// <summary>
-    /// Keeps one ink object per pointer id but one shared point processor, which each Init
-    /// replaces.
+    /// Keeps one ink object and one point processor per pointer id; each Init replaces those
+    /// of its pointer.
     /// </summary>
     internal class BaseInkTool : ITool
     {
         protected AggregratePointProcessor _pointFilter;
         protected Dictionary<int, InkBase> _inkingObjs = new Dictionary<int, InkBase>();
+        private Dictionary<int, AggregratePointProcessor> _pointFilters = new Dictionary<int, AggregratePointProcessor>();
 
         internal BaseInkTool()
         {
@@ -31,6 +32,11 @@ namespace VellaNia.Tools
 
         public virtual VellaNia.Filters.AggregratePointProcessor GetPointFilter(int pointerId)
         {
+            AggregratePointProcessor filter;
+            if (_pointFilters.TryGetValue(pointerId, out filter))
+            {
+                return filter;
+            }
             return _pointFilter;
         }
 
@@ -42,6 +48,7 @@ namespace VellaNia.Tools
         {
             //  construct the point filter chain
             _pointFilter = new AggregratePointProcessor(enablePointFiltering);
+            _pointFilters[pointerId] = _pointFilter;
             _pointFilter.PointerDown(ptStart);
 
             //  construct the inking object
