@@ -280,9 +280,9 @@ namespace GalnoTix
             bOffice2007Installed = IsOffice2007Installed();
             bOffice2010Installed = IsOffice2010Installed();
 
-            // Any version string containing "1.0", e.g. "1.0.250", takes the 1.0 lists. A missing
-            // or empty version takes the current ones.
-            if (installVer != null && installVer.Contains("1.0")) {
+            // A version of "1.0" or starting with "1.0.", e.g. "1.0.250", takes the 1.0 lists. A
+            // missing or empty version takes the current ones.
+            if (installVer != null && (installVer == "1.0" || installVer.StartsWith("1.0.", StringComparison.Ordinal))) {
                 componentInfo = loadComponentVersions_v1_0(installPath);
                 officeInfo = loadOfficeInformation_v1_0(bOffice2007Installed, bOffice2010Installed);
             } else {
