@@ -71,7 +71,7 @@ namespace DraleRix
         /// </summary>
         static public void Reset()
         {
-            if (_instance != null)
+            if (_instance != null && _instance._sbsdkInstance != null)
             {
                 // Only the multi-touch handler is removed. The next Initialize builds a new
                 // instance that subscribes again.
