@@ -444,8 +444,8 @@ namespace DraleRix
         private void _instance_WindowRegistrationUpdated(int hWnd, bool bWasRegistered)
         {
             SBSDKConsumer consumer = null;
-            // Read without taking the lock that registration uses.
-            if (_registeredWindows.TryGetValue(hWnd, out consumer))
+            // Read under the lock that registration uses.
+            if (TryGetRegisteredConsumer(hWnd, out consumer))
             {
                 if (consumer != null)
                 {
@@ -488,10 +488,10 @@ namespace DraleRix
                         // Count and orientation changes both raise BoardNumberChanged.
                         case BoardChangedStatus.BoardOrientChanged:
                             {
-                                if (!BoardInfo.GetInstance().HasAttachedBoard())
+                                if (!BoardInfo.GetInstance().HasAttachedBoard() && _toolManagerInstance != null)
                                 {// Reset all fingers to selection when no board is attached.
-                                    // Dereferences _toolManagerInstance without a null check,
-                                    // unlike the touch-recognition branch.
+                                    // Skipped when the tool manager is unavailable, as in the
+                                    // touch-recognition branch.
                                     _toolManagerInstance.ResetFingersToSelection();
                                 }
                                 if (_boardNumberChanged != null)
@@ -560,7 +560,7 @@ namespace DraleRix
                 // truncated to integers for WindowFromPoint.
                 var hwnd = NativeInterop.GetInstance(interop).WindowFromPoint(new System.Drawing.Point((int)points[0].X, (int)points[0].Y));
                 SBSDKConsumer consumer = null;
-                if (_registeredWindows.TryGetValue(hwnd.ToInt32(), out consumer))
+                if (TryGetRegisteredConsumer(hwnd.ToInt32(), out consumer))
                 {
                     if (consumer != null)
                     {
@@ -615,7 +615,7 @@ namespace DraleRix
         private void SBSDKContact(int hWnd, int contactId, _SBCSDK_CONTACT_STATE state, System.Windows.Point p)
         {
             SBSDKConsumer consumer = null;
-            if (_registeredWindows.TryGetValue(hWnd, out consumer))
+            if (TryGetRegisteredConsumer(hWnd, out consumer))
             {
                 if (consumer != null)
                 {
@@ -683,8 +683,8 @@ namespace DraleRix
             {
                 lock (_registeredConsumers)
                 {
-                    // Both maps are updated under the _registeredConsumers lock, while
-                    // UnregisterWindow guards _registeredWindows with its own lock.
+                    // Both maps are updated under the _registeredConsumers lock, which
+                    // UnregisterWindow also uses for _registeredWindows.
                     if (!_registeredConsumers.ContainsKey(consumer))
                     {
                         _registeredConsumers[consumer] = new List<int>();
@@ -763,7 +763,7 @@ namespace DraleRix
             // Unregister from the board driver
             UnregisterWindowInternal(hWnd);
 
-            lock (_registeredWindows)
+            lock (_registeredConsumers)
             {
                 // The consumer argument is not used; the window is removed from whichever consumer
                 // holds it.
@@ -993,6 +993,14 @@ namespace DraleRix
 
             // Default to false if not connected to a board
             return false;
+        }
+
+        private bool TryGetRegisteredConsumer(int hWnd, out SBSDKConsumer consumer)
+        {
+            lock (_registeredConsumers)
+            {
+                return _registeredWindows.TryGetValue(hWnd, out consumer);
+            }
         }
 
         static long NextInstanceId
