@@ -9,8 +9,8 @@ using DraveZo.SBSDK;
 namespace DraleRix
 {
     /// <summary>
-    /// A single instance is created by Init and reached through GetInstance. Reset only clears the
-    /// reference, so the old instance stays subscribed to the SDK until it is finalized.
+    /// A single instance is created by Init and reached through GetInstance. Reset unsubscribes the
+    /// old instance from the SDK and clears the reference.
     /// </summary>
     public class ToolManager
     {
@@ -164,6 +164,9 @@ namespace DraleRix
 
         public static void Reset()
         {
+            ToolManager old = _instance;
+            if (old != null && old._sbsdkInstance != null)
+                old._sbsdkInstance.ToolChange -= new ToolChangeHandler(old.sbConnector_ToolChanged);
             _instance = null;
         }
 
