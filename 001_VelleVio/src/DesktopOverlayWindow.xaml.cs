@@ -134,7 +134,7 @@ namespace VelleVio
               // Sets the window's extended style (index -20) with flag 0x08000000 so the overlay
               // is not activated when clicked; the handle is only valid once the window is loaded,
               // which is why this runs here and not in the constructor.
-              DraveZo.NativeInteropMethods.SetWindowLong(m_hWndDesktopOverlay, -20, DraveZo.NativeInteropMethods.GetWindowLong(m_hWndDesktopOverlay, -20) | 0x08000000);
+              DraveZo.NativeInteropMethods.SetWindowLong(m_hWndDesktopOverlay, DraveZo.NativeInteropMethods.GWL_EXSTYLE, DraveZo.NativeInteropMethods.GetWindowLong(m_hWndDesktopOverlay, DraveZo.NativeInteropMethods.GWL_EXSTYLE) | DraveZo.NativeInteropMethods.WS_EX_NOACTIVATE);
 
             DesktopInklayer.Width = Width;
             DesktopInklayer.Height = Height;

@@ -404,7 +404,7 @@ namespace VelleVio
         {
             if (m_enumerator != null)
             {
-                IntPtr exStyle = m_enumerator.GetWindowLongPtr(hWnd, -20);
+                IntPtr exStyle = m_enumerator.GetWindowLongPtr(hWnd, NativeInteropMethods.GWL_EXSTYLE);
                 if ((exStyle.ToInt64() & 0x80000L) != 0)
                 {
                     IntPtr hMon = MonitorFromWindow(hWnd, (uint)2);

@@ -63,8 +63,9 @@ namespace BelnoRex
 
         public bool ShouldSendAsMouse(int hWnd, int contactId, Point ptWindow)
         {
-            // Contact id -8 is never sent as a mouse and skips the hit testing entirely.
-            bool shouldSendAsMouse = contactId != -8;
+            // The remote annotation contact is never sent as a mouse and skips the hit testing
+            // entirely.
+            bool shouldSendAsMouse = contactId != RemoteAnnotationContactId;
             var isDown = false;
             // While a contact is already pressed as a mouse, hit testing is skipped, so it stays a
             // mouse until it is lifted.
@@ -73,7 +74,7 @@ namespace BelnoRex
                 isDown = isMouseAssignedDown[contactId];
             }
 
-            if (!isDown && contactId != -8)
+            if (!isDown && contactId != RemoteAnnotationContactId)
             {
                 
                 //if you're at a point where a child control is accepting input, don't intercept it

@@ -813,9 +813,9 @@ namespace VellaNia
         /// <param name="dashArray">An optional parameter to use a custom DashArray</param>
         public void AddStroke(Color color, double penWidth, bool isCalligraphic, bool isHighlighter, IEnumerable<InkPoint> inkPoints, Matrix matrix, DoubleCollection dashArray = null)
         {
-            // The -6 id is reused for each call, so this state is recreated only once and is then
+            // The SDK contact id is reused for each call, so this state is recreated only once and is then
             // reused.
-            StreamDrawingState streamState = _GetStreamState(-6);
+            StreamDrawingState streamState = _GetStreamState(StreamDrawingState.SDKContactId);
             Color rgbColor = Color.FromRgb(color.R, color.G, color.B);
             InkTool selectedTool = new InkTool();
             if (isHighlighter)
@@ -831,12 +831,12 @@ namespace VellaNia
             // through the normal pen path: it gets an id, is added to the canvas and is grouped.
             // The first point is fed both to the down and to the first move. An empty inkPoints
             // throws at First().
-            PenContactDown(streamState, -6, selectedTool, inkPoints.First().PointData);
+            PenContactDown(streamState, StreamDrawingState.SDKContactId, selectedTool, inkPoints.First().PointData);
             foreach (InkPoint point in inkPoints)
             {
-                PenContactMove(streamState, -6, point.PointData);
+                PenContactMove(streamState, StreamDrawingState.SDKContactId, point.PointData);
             }
-            PenContactUp(streamState, -6, inkPoints.Last().PointData);
+            PenContactUp(streamState, StreamDrawingState.SDKContactId, inkPoints.Last().PointData);
             // Opacity and transform are applied after PenContactUp, so they act on the completed
             // stroke. Only the alpha of the colour ends up here, because the tool was built from
             // RGB alone.

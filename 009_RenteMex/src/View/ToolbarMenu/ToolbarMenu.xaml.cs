@@ -600,7 +600,7 @@ namespace RenteMex.View.ToolbarMenu
             NativeInteropMethods.SetWindowLongPtr(hwndref.Handle, -21, new IntPtr(1));
             // ORs 0x80 into the extended style at index -20 and keeps every style bit that is
             // already set.
-            NativeInteropMethods.SetWindowLong(hwnd, -20, NativeInteropMethods.GetWindowLong(hwnd, -20) | 0x80);
+            NativeInteropMethods.SetWindowLong(hwnd, NativeInteropMethods.GWL_EXSTYLE, NativeInteropMethods.GetWindowLong(hwnd, NativeInteropMethods.GWL_EXSTYLE) | 0x80);
 
         }
 
