@@ -533,7 +533,6 @@ namespace VelleVio
             // later pass therefore cannot queue a second close for the same overlay.
             foreach(IntPtr h in overlaysToClose)
             {
-                int dummy = h.ToInt32();
                 IOverlay overlay;
                 lock (m_overlays)
                 {
@@ -579,7 +578,6 @@ namespace VelleVio
                 if(!m_overlays.ContainsKey(hwndHandle) && !addingWindows.Contains(hwndHandle))
                 {
                     addingWindows.Add(hwndHandle);
-                    int dummy = hwndHandle.ToInt32();
                     MainThreadInvoker.BeginInvoke(new CreateOverlayDelegate(CreateOverlayForWindow), hwndHandle, false);
                 }
 
@@ -615,7 +613,6 @@ namespace VelleVio
         {
             try
             {
-                int dummy = hWnd.ToInt32();
 
                 // is this a null decision made already.. if so, we're done
                 if (excludeNullOverlay && m_overlays.ContainsKey(hWnd) && m_overlays[hWnd] is NullOverlay)
@@ -1064,7 +1061,6 @@ namespace VelleVio
                 // ensure the enumerator accepts this window
                 m_enumerator.acceptWindow(hWnd);
 
-                int dummy = hWnd.ToInt32();
                 // now create the overlay for this window
                 // but wait for it to complete..
                 MainThreadInvoker.Invoke(new CreateOverlayDelegate(CreateOverlayForWindow), hWnd, true);

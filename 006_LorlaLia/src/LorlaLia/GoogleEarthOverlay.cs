@@ -186,7 +186,7 @@ namespace LorlaLia
             {
                 foreach (IntPtr hWndPrimary in _secondaryHWNDs)
                 {
-                    List<int> hwndList = m_childWindowMonitor.RegisterWindowToMonitor(((IntPtr)hWndPrimary).ToInt32(), ChildWindowChanged);
+                    List<int> hwndList = m_childWindowMonitor.RegisterWindowToMonitor(hWndPrimary.ToInt32(), ChildWindowChanged);
 
                     bool bAlreadyTracking = false;
                     foreach (int hWnd in hwndList)
@@ -211,7 +211,7 @@ namespace LorlaLia
                     SBSDKWindowContactProperties contactHandlingMode = ((_overlayOptions & OverlayOptions.Toplevel) > 0) ? SBSDKWindowContactProperties.PropertyIsTouchableWindow : SBSDKWindowContactProperties.PropertyNone;
                     m_helper.GetSBSDKConnector().RegisterWindows(_overlayConsumer, hwndList, true, contactHandlingMode, PROPERTY_ALL);
                     // This registers the window from the current loop iteration.
-                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, ((IntPtr)hWndPrimary).ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
+                    m_helper.GetSBSDKConnector().RegisterWindow(_overlayConsumer, hWndPrimary.ToInt32(), true, contactHandlingMode, PROPERTY_ALL);
 				}
             }
 
