@@ -159,13 +159,13 @@ namespace RenteMex
                 lastMouseTool = MouseTool;
             }
 
-            InkTool timePenTool, touchTool, mouseTool, pen2Tool, pen3Tool;
+            InkTool timePenTool, touchTool, mouseTool, pen2Tool, eraserTool;
 
             foreach (int curBoardId in _boardIds)
             {
                 hasTouchInput = hasTouchInput || Helper.SupportsTouchInput(curBoardId);
                 hasPenId = hasPenId || Helper.SupportsPenId(curBoardId);
-                if (Helper.GetAssignedToolsForBoard(curBoardId, out timePenTool, out touchTool, out mouseTool, out pen3Tool))
+                if (Helper.GetAssignedToolsForBoard(curBoardId, out timePenTool, out touchTool, out mouseTool, out eraserTool))
                 {
                     // Use the tool that was last created across all attached boards.
                     if (timePenTool != null)

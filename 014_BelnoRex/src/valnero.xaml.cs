@@ -175,12 +175,12 @@ namespace BelnoRex
 			foreach (int boardId in BoardIDs) 
 			{
 				InkTool penTool;
-				InkTool eraserTool;
+				InkTool fingerTool;
 				InkTool mouseTool;
-				InkTool highlighterTool;
-				if (m_helper.GetAssignedToolsForBoard(boardId, out penTool, out eraserTool, out mouseTool, out highlighterTool))
+				InkTool eraserTool;
+				if (m_helper.GetAssignedToolsForBoard(boardId, out penTool, out fingerTool, out mouseTool, out eraserTool))
 				{
-					if (eraserTool != null)
+					if (fingerTool != null)
 					{
 						if (NoBoardsOrHIDOnly())
 						{
@@ -189,14 +189,14 @@ namespace BelnoRex
 								// For each input type, the tool with the newest CreationTimestamp
 								// across all boards wins. An older tool found later never replaces
 								// it.
-								if (eraserTool.CreationTimestamp.CompareTo(HIDFingerAssignedTool.CreationTimestamp) > 0)
+								if (fingerTool.CreationTimestamp.CompareTo(HIDFingerAssignedTool.CreationTimestamp) > 0)
 								{
-									HIDFingerAssignedTool = eraserTool;
+									HIDFingerAssignedTool = fingerTool;
 								}
 							}
 							else
 							{
-								HIDFingerAssignedTool = eraserTool;
+								HIDFingerAssignedTool = fingerTool;
 							}
 						}
 					}
@@ -1265,21 +1265,21 @@ namespace BelnoRex
 		private InputType GetLatestInputType(int boardNum)
 		{
 			InputType inputType = InputType.Unknown;
-			InkTool penTool, eraserTool, mouseTool, highlighterTool;
+			InkTool penTool, fingerTool, mouseTool, eraserTool;
 			InkTool latestTool = null;
-			if (m_helper.GetAssignedToolsForBoard(boardNum, out penTool, out eraserTool, out mouseTool, out highlighterTool))
+			if (m_helper.GetAssignedToolsForBoard(boardNum, out penTool, out fingerTool, out mouseTool, out eraserTool))
 			{
 				if (penTool != null)
 				{
 					latestTool = penTool;
 					inputType = InputType.HIDPen;
 				}
-				if (eraserTool != null)
+				if (fingerTool != null)
 				{
 					if (latestTool == null ||
-						(latestTool != null && eraserTool.CreationTimestamp > latestTool.CreationTimestamp))
+						(latestTool != null && fingerTool.CreationTimestamp > latestTool.CreationTimestamp))
 					{
-						latestTool = eraserTool;
+						latestTool = fingerTool;
 						inputType = InputType.HIDFinger;
 					}
 				}

@@ -2253,33 +2253,32 @@ namespace LorlaLia
 
         /// <summary>
         /// This returns the input type of the newest tool on the board, by CreationTimestamp. The
-        /// order of checks is mouse, HID pen, eraser, then second pen. A later check wins only if
+        /// order of checks is pen, finger, eraser, then second pen. A later check wins only if
         /// it is strictly newer.
         /// </summary>
         private InputType GetLatestInputType(int boardNum)
         {
             InputType inputType = InputType.None;
 
-            InkTool inkToolInput;
-            InkTool inkToolPenHID;
+            InkTool inkToolPen;
             InkTool inkToolFinger;
+            InkTool inkToolMouse;
             InkTool inkToolEraser;
-            if (m_helper.GetAssignedToolsForBoard(boardNum, out inkToolInput, out inkToolPenHID,
-                                                    out inkToolFinger, out inkToolEraser))
+            if (m_helper.GetAssignedToolsForBoard(boardNum, out inkToolPen, out inkToolFinger,
+                                                    out inkToolMouse, out inkToolEraser))
             {
                 InkTool inkToolUsed = null;
-                if (inkToolInput != null)
+                if (inkToolPen != null)
                 {
-                    inkToolUsed = inkToolInput;
+                    inkToolUsed = inkToolPen;
                     inputType = InputType.HIDPen;
                 }
-                if (inkToolPenHID != null)
+                if (inkToolFinger != null)
                 {
                     if ((inkToolUsed == null) ||
-                        (((inkToolUsed != null) && (inkToolPenHID.CreationTimestamp > inkToolUsed.CreationTimestamp))))
+                        (((inkToolUsed != null) && (inkToolFinger.CreationTimestamp > inkToolUsed.CreationTimestamp))))
                     {
-                        inkToolUsed = inkToolPenHID;
-                        // The HID pen tool is reported here as HIDFinger, not HIDPen.
+                        inkToolUsed = inkToolFinger;
                         inputType = InputType.HIDFinger;
                     }
                 }
