@@ -16,7 +16,7 @@ namespace DraveZo
         public const string OfficeUpgradeWarningShown = "OfficeUpgradeWarningShown";
         public const string VelleVioRootKey = @"Software\SMART Technologies\VelleVio";
         public const string VelleVioGoWireRootkey = @"Software\SMART Technologies\GoWire\HKLM\SMART Technologies\VelleVio";
-        public const string BelnoRexubKey = @"SMART Note";
+        public const string BelnoRexSubKey = @"SMART Note";
         public const int NoteDefaultOpacity = 100;
         public const string AppPathsKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths";
         public const string ExcelAppPathsKey = @"excel.exe";
