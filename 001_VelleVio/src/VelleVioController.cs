@@ -658,7 +658,7 @@ namespace VelleVio
                         {
                             _connectorInstance.PenUpStateChange += (overlay as SMARTDefaultOverlay).PenUpStateChange;
                             _connectorInstance.Pen2UpStateChange += (overlay as SMARTDefaultOverlay).Pen2UpStateChange;
-                            ((overlay as SMARTDefaultOverlay) as SMARTDefaultOverlay).ExitAppAsked += VelleVioController_ExitAppAsked;
+                            (overlay as SMARTDefaultOverlay).ExitAppAsked += VelleVioController_ExitAppAsked;
                         }
                         lock (m_overlays)
                         {
