@@ -645,29 +645,32 @@ namespace TorneNex
                 Configure(this._configOptions, this._lastViewport);
 
                 // Check if we're registered for any events, and request them
-                if (_closedEvent != null)
-                    SendEventMessage(true, "Closed");
-                if (_strokeEvent != null)
-                    SendEventMessage(true, "Stroke");
-                if (_strokeGroupEvent != null)
-                    SendEventMessage(true, "StrokeGroup");
-                if (_gesture != null)
-                    SendEventMessage(true, "Gesture");
-                if (_writeOverEvent != null)
-                    SendEventMessage(true, "WriteOver");
+                foreach (string name in SubscribedEvents())
+                    SendEventMessage(true, name);
             }
 
             return success;
         }
 
-        private void UpdateClientRegistrations(bool bRegister)
+        /// <summary>
+        /// The overlay events that have subscribers, in the order they are requested again after
+        /// a reconnect.
+        /// </summary>
+        private List<string> SubscribedEvents()
         {
-            var names = new List<string> { "AcetateCreated" };
+            var names = new List<string>();
             if (_closedEvent != null) names.Add("Closed");
             if (_strokeEvent != null) names.Add("Stroke");
             if (_strokeGroupEvent != null) names.Add("StrokeGroup");
             if (_gesture != null) names.Add("Gesture");
             if (_writeOverEvent != null) names.Add("WriteOver");
+            return names;
+        }
+
+        private void UpdateClientRegistrations(bool bRegister)
+        {
+            var names = SubscribedEvents();
+            names.Insert(0, "AcetateCreated");
             foreach (var name in names)
             {
                 if (bRegister)
