@@ -398,11 +398,7 @@ namespace TorneNex
                 Tuple<int, string> overlayMsg = new Tuple<int, string>(msg.GetAsInt("OverlayId"), msg.SubType);
                 // A handler for a specific overlay takes precedence. Its generic type handler and
                 // the catch-all then do not see the message.
-                MessageHandler overlayHandler = null;
-                lock (_registeredOverlayHandlers)
-                {
-                    _registeredOverlayHandlers.TryGetValue(overlayMsg, out overlayHandler);
-                }
+                MessageHandler overlayHandler = FindHandler(_registeredOverlayHandlers, overlayMsg);
                 if (overlayHandler != null)
                 {
                     handled = true;
@@ -412,11 +408,7 @@ namespace TorneNex
 
             if (!handled)
             {
-                MessageHandler typeHandler = null;
-                lock (_registeredHandlers)
-                {
-                    _registeredHandlers.TryGetValue(msgType, out typeHandler);
-                }
+                MessageHandler typeHandler = FindHandler(_registeredHandlers, msgType);
                 if (typeHandler != null)
                 {
                     handled = true;
@@ -431,6 +423,20 @@ namespace TorneNex
                 // The catch-all runs only when no specific handler matched.
                 Message(msg);
             }
+        }
+
+        /// <summary>
+        /// Reads a handler under the lock that registration takes, so a registration or removal
+        /// on another thread cannot change the map during the lookup.
+        /// </summary>
+        private static MessageHandler FindHandler<TKey>(Dictionary<TKey, MessageHandler> handlers, TKey key)
+        {
+            MessageHandler handler;
+            lock (handlers)
+            {
+                handlers.TryGetValue(key, out handler);
+            }
+            return handler;
         }
 
         /// <summary>
