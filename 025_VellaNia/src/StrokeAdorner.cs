@@ -163,7 +163,7 @@ namespace VellaNia
             Point ptDragControl = m_dragControl != null ? this.TranslatePoint(ptAdorner, m_dragControl) : ptAdorner;
             if (btnType == StrokeControlButtonType.None && m_dragControl != null)
             {
-                if (m_dragControl.InputHitTest(this.TranslatePoint(ptAdorner, m_dragControl)) != null)
+                if (m_dragControl.InputHitTest(ptDragControl) != null)
                 {
                     btnType = StrokeControlButtonType.Drag;
                 }
@@ -173,7 +173,7 @@ namespace VellaNia
             Point ptContextMenuControl = this.TranslatePoint(ptAdorner, m_contextMenuControl);
             if (btnType == StrokeControlButtonType.None)
             {
-                if (m_contextMenuControl.InputHitTest(this.TranslatePoint(ptAdorner, m_contextMenuControl)) != null)
+                if (m_contextMenuControl.InputHitTest(ptContextMenuControl) != null)
                 {
                     btnType = StrokeControlButtonType.Context;
                 }
