@@ -2410,13 +2410,9 @@ namespace TelbeNor
 					{
 						names.Add(sh.Name);
 					}
-					if (sh != null && s.Highlighter)
+					if (sh != null)
 					{
-						sh.Tags.Add("highlighter", "true");
-					}
-					else if (sh != null)
-					{
-						sh.Tags.Add("highlighter", "false");
+						sh.Tags.Add("highlighter", s.Highlighter ? "true" : "false");
 					}
 
 					previousGroupId = s.GroupId;
