@@ -29,6 +29,7 @@ namespace TorneNex
         private AutoResetEvent _connectThreadWaitEvent = new AutoResetEvent(false);
         private ManualResetEvent _connectThreadExitEvent = new ManualResetEvent(false);
         private IAsyncResult _lastWrite;
+        private readonly object _stateLock = new object();
 
         internal delegate void CommsConnectionStateHandler(ConnectionState state);
 
@@ -159,12 +160,17 @@ namespace TorneNex
 
                             SetConnectionState(ConnectionState.ConnectionEstablished);
                             // The first read starts before Connected is reported. If BeginRead
-                            // fails, the state is ConnectionBroken and Connected is skipped.
+                            // fails, the state is ConnectionBroken and Connected is skipped. The
+                            // check and the change are one step under the state lock, so a read
+                            // that breaks the pipe in between is not overwritten by Connected.
                             ReadNextData();
 
-                            if (this.ConnectionState != ConnectionState.ConnectionBroken)
+                            lock (_stateLock)
                             {
-                                SetConnectionState(ConnectionState.Connected);
+                                if (this.ConnectionState != ConnectionState.ConnectionBroken)
+                                {
+                                    SetConnectionState(ConnectionState.Connected);
+                                }
                             }
                         }
 
@@ -233,7 +239,10 @@ namespace TorneNex
                 }
                 else if(n == 0)
                 {
-                    SetConnectionState(ConnectionState.ConnectionBroken);
+                    lock (_stateLock)
+                    {
+                        SetConnectionState(ConnectionState.ConnectionBroken);
+                    }
                     client.Close();
                     client = null;
                     return;
@@ -245,7 +254,10 @@ namespace TorneNex
             }
             catch (Exception )
             {
-                SetConnectionState(ConnectionState.ConnectionBroken);
+                lock (_stateLock)
+                {
+                    SetConnectionState(ConnectionState.ConnectionBroken);
+                }
                 if (client != null)
                 {
                     client.Close();
