@@ -100,11 +100,13 @@ namespace NSHTMLToRTFConverter
                         // The loop exists once the html body property is populated with complete html body.
                         // Resulting RTF string is complete and proper.
 
-                        while (browser.DocumentText != actualHtmlString)
+                        int loadStart = Environment.TickCount;
+                        while (browser.DocumentText != actualHtmlString && Environment.TickCount - loadStart < 5000)
                         {
                             // Pumping the message loop is what lets the control finish loading;
-                            // this only works on an STA thread with a message loop, and the loop
-                            // never exits if the text never matches.
+                            // this only works on an STA thread with a message loop. If the text
+                            // never matches, the wait ends after 5 seconds and what has loaded is
+                            // copied.
                             Application.DoEvents();
                         }
 
