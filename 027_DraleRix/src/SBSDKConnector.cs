@@ -267,8 +267,7 @@ namespace DraleRix
                     _boardInfoInstance = BoardInfo.GetInstance();
                     ToolManager.Init(_instance, BoardInfo.GetInstance());
                     // ToolManager.GetInstance() may still be null after Init; then
-                    // _toolManagerInstance stays null and the tool-query methods that call it
-                    // without a check will throw.
+                    // _toolManagerInstance stays null and the tool queries return their defaults.
                     if (ToolManager.GetInstance() != null)
                     {
                         _toolManagerInstance = ToolManager.GetInstance();
@@ -870,9 +869,13 @@ namespace DraleRix
         /// <returns></returns>
         public InkTool GetToolForPointerId(int pointerId)
         {
-            // Throws NullReferenceException when Init has not succeeded or ToolManager was
-            // unavailable; the same holds for the other tool queries below.
-            return _toolManagerInstance.GetTool(pointerId);
+            // Without a ToolManager (Init has not succeeded, or after Reset) this and the other
+            // tool queries below return their defaults, as the board queries do.
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.GetTool(pointerId);
+            }
+            return null;
         }
 
         /// <summary>
@@ -882,7 +885,11 @@ namespace DraleRix
         /// <returns></returns>
         public InputType GetInputTypeForPointerId(int pointerId)
         {
-            return _toolManagerInstance.GetInputTypeForPointerId(pointerId);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.GetInputTypeForPointerId(pointerId);
+            }
+            return InputType.IT_NULL;
         }
 
         /// <summary>
@@ -892,17 +899,29 @@ namespace DraleRix
         /// <returns></returns>
         public InkTool GetToolForBoardId(int boardId, InputType type = InputType.PEN)
         {
-            return _toolManagerInstance.GetToolForBoard(boardId, type);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.GetToolForBoard(boardId, type);
+            }
+            return null;
         }
 
         public bool HasNonCursorToolUp(int boardId)
         {
-            return _toolManagerInstance.HasNonCursorToolUp(boardId);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.HasNonCursorToolUp(boardId);
+            }
+            return false;
         }
 
         public bool PenOutOfTray(int boardId)
         {
-            return _toolManagerInstance.PenOutOfTray(boardId);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.PenOutOfTray(boardId);
+            }
+            return false;
         }
 
         /// <summary>
@@ -967,7 +986,12 @@ namespace DraleRix
         /// <returns></returns>
         public bool GetAssignedToolsForBoard(int boardId, out InkTool penTool, out InkTool fingerTool, out InkTool mouseTool, out InkTool eraserTool)
         {
-            return _toolManagerInstance.GetAssignedToolsForBoard(boardId, out penTool, out fingerTool, out mouseTool, out eraserTool);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.GetAssignedToolsForBoard(boardId, out penTool, out fingerTool, out mouseTool, out eraserTool);
+            }
+            penTool = fingerTool = mouseTool = eraserTool = null;
+            return false;
         }
 
         /// <summary>
@@ -978,7 +1002,12 @@ namespace DraleRix
         /// <returns>True if the pen tool was found, false otherwise</returns>
         public bool GetSecondPenTool(int boardId, out InkTool penTool2)
         {
-           return _toolManagerInstance.GetSecondPenTool(boardId, out penTool2);
+            if (_toolManagerInstance != null)
+            {
+                return _toolManagerInstance.GetSecondPenTool(boardId, out penTool2);
+            }
+            penTool2 = null;
+            return false;
         }
 
         /// <summary>
