@@ -20,10 +20,11 @@ namespace ObtaDor
 		public ChildWindowState(int hWnd, ChildWindowChangeHandler handler)
 		{
 			_hWnd = hWnd;
-			_handler = handler;
 			// The list is built before the argument check, so a zero handle or null handler still
-			// costs one native enumeration before the throw.
+			// costs one native enumeration before the throw. It is built before the handler is
+			// set, so the children already there are the baseline and are not reported as added.
 			UpdateWindowList();
+			_handler = handler;
 
 			if (_hWnd == 0 || _handler == null)
 			{
