@@ -171,14 +171,14 @@ namespace ViewerSBSDKUtilities
 			bool generatedMore = _lastMouseEventGeneratedTimestamp > m.m_timestamp;
 			if (generatedMore)
 				pointerId = _lastMouseEventGeneratedPointerId;
-			// An age of zero or less, meaning the same tick or a timestamp ahead of now, counts as
-			// stale too.
+			// A negative age, meaning a timestamp ahead of now, counts as stale too. An age of zero
+			// is a record from this same tick.
 			long age = now - (generatedMore ? _lastMouseEventGeneratedTimestamp : m.m_timestamp);
 
-			// verify that the infomation coming from Board service isn't too old and wasn't just received
+			// verify that the infomation coming from Board service isn't too old and isn't ahead of now
 
 			// check services timestamps
-			if (age <= 0 || age > kDefaultAssumeServiceDiedAge)
+			if (age < 0 || age > kDefaultAssumeServiceDiedAge)
 			{
 				// if the service has died, treat the input as not coming from a board
 				// Boards never final "stylus up" when going to black screen (standby mode)
