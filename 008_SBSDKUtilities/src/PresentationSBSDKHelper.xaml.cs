@@ -295,8 +295,8 @@ namespace SBSDKUtilities
 				{
 					types.Add(InputType.Pen);
 
-					// source is not null-checked on this path, so a pen mode with no source would
-					// throw on ToLower.
+					// source needs no null check on this path: GetToolMetaDataSource gives an empty
+					// string, never null, when the source is missing.
 					if (
 						!ToolManagerHelper.IsToolChangeFromVelleVio(xmlTool) &&
 						source.ToLower() == "software" &&
